@@ -1,6 +1,5 @@
 using UnityEngine;
 using TMPro;
-using TransitionsPlus;
 
 public class KeeperScript : MonoBehaviour
 {

@@ -98,8 +98,8 @@ public class ShopScript : MonoBehaviour
     {
         trafficSystemManager = FindObjectOfType<TrafficSystemManager>();
 
-        // Tiers: 1-10 kills costs 500, 11-20 costs 700, 21-30 costs 900, 31-40 costs 1100, above
-        // 40 costs 1500. These match the price text set in TrafficSystemManager.Wantedlevel.
+        // Tiers: 1-10 kills costs 500, 11-20 costs 700, 21-30 costs 900, 31-39 costs 1100, 40 (the
+        // cap) costs 1500. These match the price text set in TrafficSystemManager.Wantedlevel.
         if (trafficSystemManager.currentKills > 0 && trafficSystemManager.currentKills <= 10)
         {
             if (scoreManager.money >= 500)
@@ -138,7 +138,7 @@ public class ShopScript : MonoBehaviour
                 trafficSystemManager.DecreaseWantedlevel();
             }
         }
-        if (trafficSystemManager.currentKills > 30 && trafficSystemManager.currentKills <= 40)
+        if (trafficSystemManager.currentKills > 30 && trafficSystemManager.currentKills < 40)
         {
             if (scoreManager.money >= 1100)
             {
@@ -147,7 +147,7 @@ public class ShopScript : MonoBehaviour
                 trafficSystemManager.DecreaseWantedlevel();
             }
         }
-        if (trafficSystemManager.currentKills > 40)
+        if (trafficSystemManager.currentKills >= 40)
         {
             if (scoreManager.money >= 1500)
             {
@@ -306,8 +306,7 @@ public class ShopScript : MonoBehaviour
         weaponController.selectedWeapon = currentIndex;
 
         // The tutorial purchase is free. It saves tutorialCondition 2, which TeleporterScript
-        // reads to show the navigator, then clears the flag. Because the flag is cleared first,
-        // the paid block below still runs in the same call and charges for the weapon.
+        // reads to show the navigator, then clears the flag; the paid block runs only otherwise.
         if (tutorialPart_2)
         {           
             weaponController.SelectWepon();
@@ -319,8 +318,7 @@ public class ShopScript : MonoBehaviour
             GetComponent<MainMenuController>().StartGame();
             tutorialPart_2 = false;
         }
-
-        if (!tutorialPart_2)
+        else
         {
             // Prices: 1=250, 2=500, 3=700, 6=850, 7=450, 8=750 cash; 4=5 and 5=10 gems. Other
             // indexes charge nothing and grant nothing.

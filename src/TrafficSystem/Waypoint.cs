@@ -5,7 +5,7 @@ namespace TrafficSystem
     public class Waypoint : MonoBehaviour
     {
         [Tooltip("Pedestrian System Manager Reference")]
-        public PedestrianSystemManager manager;
+        public TrafficSystemManager manager;
         [Tooltip("Next waypoint Reference. Target will move to this point once hit this waypoint")]
         public Waypoint nextWaypoint;
         public Waypoint previousWaypoint;
@@ -16,7 +16,7 @@ namespace TrafficSystem
         /// </summary>
         public void Instatiate_Pedestrian()
         {
-            if (manager.CanSpawnPedi())
+            if (manager.CanSpawnPedestrians())
             {
                 GameObject go = Instantiate(manager.Get_Pedestrian(), transform.position, transform.rotation);
                 // Integer Range excludes the max, so r is 0 or 1, an even split between
@@ -30,7 +30,7 @@ namespace TrafficSystem
                 {
                     go.GetComponent<Pedestrian>().reverseDirection = true;
                 }
-                    manager.curPedestiansSpawned++;
+                    manager.curPedSpawned++;
             }
             else Debug.Log("FULL");
            
