@@ -74,8 +74,11 @@ public static class MenuBuilder
         settings.soundGlobalSlider = AddSlider("GlobalVolume", settingsPanel, 1f, 1f, settings.SetGlobalVolume);
         settings.soundMusicSlider = AddSlider("MusicVolume", settingsPanel, 1f, 1f, settings.SetMusicVolume);
         settings.soundFXSlider = AddSlider("FXVolume", settingsPanel, 1f, 1f, settings.SetAFXVolume);
-        settings.carTrafficSlider = AddSlider("CarTraffic", settingsPanel, 20f, 10f, settings.SetCarTraffic);
-        settings.pedestrianTrafficSlider = AddSlider("PedestrianTraffic", settingsPanel, 20f, 10f, settings.SetPedestrianTraffic);
+        // The traffic limits belong to the city's TrafficSystemManager: in the menu these sliders are hidden and unwired.
+        settings.carTrafficSlider = AddSlider("CarTraffic", settingsPanel, 20f, 10f, city ? settings.SetCarTraffic : null);
+        settings.pedestrianTrafficSlider = AddSlider("PedestrianTraffic", settingsPanel, 20f, 10f, city ? settings.SetPedestrianTraffic : null);
+        settings.carTrafficSlider.gameObject.SetActive(city);
+        settings.pedestrianTrafficSlider.gameObject.SetActive(city);
         AddButton("ResetButton", settingsPanel, settings.ResetSavings);
 
         GameObject shopPanel = Node("ShopPanel", pause, typeof(EMOpenCloseMotion));
@@ -161,7 +164,10 @@ public static class MenuBuilder
         slider.minValue = 0f;
         slider.maxValue = max;
         slider.value = value;
-        slider.onValueChanged.AddListener(v => action());
+        if (action != null)
+        {
+            slider.onValueChanged.AddListener(v => action());
+        }
         return slider;
     }
 }

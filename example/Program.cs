@@ -21,8 +21,8 @@ public static class Program
     {
         MenuBuilder.Register();
         SceneManager.LoadScene("MainMenuScene");
-        Engine.Step();
-        Engine.Step();
+        Guarded(Engine.Step);
+        Guarded(Engine.Step);
         Console.WriteLine("Main menu. Type help for the commands.");
         string line;
         while (!Engine.QuitRequested && (line = Console.ReadLine()) != null && line.Trim() != "quit")
@@ -31,14 +31,20 @@ public static class Program
             {
                 Console.WriteLine("> " + line);
             }
-            try
-            {
-                Execute(line.Split(' ', StringSplitOptions.RemoveEmptyEntries));
-            }
-            catch (Exception e)
-            {
-                Console.WriteLine("[exception] " + e.GetType().Name + ": " + e.Message + " " + e.StackTrace?.Split('\n')[0].Trim());
-            }
+            Guarded(() => Execute(line.Split(' ', StringSplitOptions.RemoveEmptyEntries)));
+        }
+    }
+
+    /// <summary>Prints an exception that a script throws, as Unity's console would, and goes on.</summary>
+    static void Guarded(Action action)
+    {
+        try
+        {
+            action();
+        }
+        catch (Exception e)
+        {
+            Console.WriteLine("[exception] " + e.GetType().Name + ": " + e.Message + " " + e.StackTrace?.Split('\n')[0].Trim());
         }
     }
 
@@ -50,7 +56,7 @@ public static class Program
         switch (command)
         {
             case "click":
-                GameObject button = Find<Button>(name);
+                GameObject button = Find<Button>(name, "button");
                 if (button == null)
                 {
                     return;
@@ -59,7 +65,7 @@ public static class Program
                 button.GetComponent<Button>().onClick.Invoke();
                 break;
             case "slide":
-                GameObject slider = Find<Slider>(name);
+                GameObject slider = Find<Slider>(name, "slider");
                 if (slider == null)
                 {
                     return;
@@ -72,19 +78,23 @@ public static class Program
             case "stick":
                 float x = float.Parse(args[2], CultureInfo.InvariantCulture);
                 float y = float.Parse(args[3], CultureInfo.InvariantCulture);
+                GameObject stick = Find<IPointerDownHandler>(name, "joystick");
+                if (stick == null && (x != 0 || y != 0))
+                {
+                    return;
+                }
                 CF2Input.SetAxis(name == "Aim" ? "AimHorizontal" : "Horizontal", x);
                 CF2Input.SetAxis(name == "Aim" ? "AimVertical" : "Vertical", y);
-                GameObject stick = Find<MonoBehaviour>(name);
                 var data = new PointerEventData(EventSystem.current);
-                foreach (MonoBehaviour mb in stick != null ? stick.GetComponents<MonoBehaviour>() : new MonoBehaviour[0])
+                foreach (Component c in stick != null ? stick.GetComponents<Component>() : new Component[0])
                 {
                     if (x == 0 && y == 0)
                     {
-                        (mb as IPointerUpHandler)?.OnPointerUp(data);
+                        (c as IPointerUpHandler)?.OnPointerUp(data);
                     }
                     else
                     {
-                        (mb as IPointerDownHandler)?.OnPointerDown(data);
+                        (c as IPointerDownHandler)?.OnPointerDown(data);
                     }
                 }
                 break;
@@ -112,7 +122,7 @@ public static class Program
     }
 
     /// <summary>The active object named NAME (or PARENT/NAME) that has a T; says so when it is inactive or unknown.</summary>
-    static GameObject Find<T>(string path)
+    static GameObject Find<T>(string path, string kind)
     {
         string[] parts = path.Split('/');
         string name = parts[parts.Length - 1];
@@ -121,7 +131,7 @@ public static class Program
         GameObject found = matches.FirstOrDefault(go => go.activeInHierarchy);
         if (found == null)
         {
-            Console.WriteLine(matches.Count > 0 ? path + " is not active" : "no " + typeof(T).Name + " named " + path);
+            Console.WriteLine(matches.Count > 0 ? path + " is not active" : "no " + kind + " named " + path);
         }
         return found;
     }
@@ -138,9 +148,14 @@ public static class Program
                 Console.WriteLine("  " + go.name + ": " + text.Replace("\n", " "));
             }
         }
-        Console.WriteLine("  buttons: " + string.Join(" ", objects.Where(go => go.GetComponent<Button>() != null).Select(Path)));
-        Console.WriteLine("  sliders: " + string.Join(" ", objects.Where(go => go.GetComponent<Slider>() != null)
-            .Select(go => go.name + "=" + go.GetComponent<Slider>().value.ToString("0.##", CultureInfo.InvariantCulture))));
+        string buttons = string.Join(" ", objects.Where(go => go.GetComponent<Button>() != null).Select(Path));
+        string sliders = string.Join(" ", objects.Where(go => go.GetComponent<Slider>() != null)
+            .Select(go => go.name + "=" + go.GetComponent<Slider>().value.ToString("0.##", CultureInfo.InvariantCulture)));
+        Console.WriteLine(buttons.Length > 0 ? "  buttons: " + buttons : "  no buttons");
+        if (sliders.Length > 0)
+        {
+            Console.WriteLine("  sliders: " + sliders);
+        }
         GameObject player = GameObject.FindGameObjectWithTag("Player");
         if (player == null)
         {
@@ -148,16 +163,20 @@ public static class Program
         }
         Vector3 p = player.transform.position;
         Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "  player at ({0:0.0}, {1:0.0}, {2:0.0})", p.x, p.y, p.z));
-        foreach (GameObject go in objects.Where(o => NearbyTags.Contains(o.tag)))
+        foreach (GameObject go in objects.Where(o => NearbyTags.Contains(o.tag)).OrderBy(o => Flat(o.transform.position - p)))
         {
             Vector3 d = go.transform.position - p;
-            double distance = Math.Sqrt(d.x * d.x + d.z * d.z);
-            if (distance <= 40f)
+            if (Flat(d) <= 40)
             {
                 int sector = (int)Math.Round(Math.Atan2(d.x, d.z) / (Math.PI / 4) + 8) % 8;
-                Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "    {0} {1} {2:0.0} m {3}", go.tag, go.name, distance, Directions[sector]));
+                Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "    {0} {1} {2:0.0} m {3}", go.tag, go.name, Flat(d), Directions[sector]));
             }
         }
+    }
+
+    static double Flat(Vector3 d)
+    {
+        return Math.Sqrt(d.x * d.x + d.z * d.z);
     }
 
     static string Path(GameObject go)

@@ -11,8 +11,8 @@ public class AdsBanner : MonoBehaviour
     public const string gameID = "YOUR_GAME_ID";
     AdsController adsController;
 
-    // Start is called before the first frame update
-    void Start()
+    // Awake, not Start: the scene-loaded message that shows the banner comes before Start.
+    void Awake()
     {
         Advertisement.Initialize(gameID, testMode);
         // The AdsController must be on the same GameObject, because OnSceneLoaded reads it.

@@ -13,8 +13,8 @@ public class AdsController : MonoBehaviour
     public string nonRewardedVideoID = "video";
     public string rewardedVideoID = "rewardedVideo";
 
-    // Start is called before the first frame update
-    void Start()
+    // Awake, not Start: the scene-loaded message that shows the banner comes before Start.
+    void Awake()
     {
         Monetization.Initialize(gameId, testMode);
         scoreManager = GetComponent<ScoreManager>();

@@ -63,7 +63,7 @@ public class ShopScript : MonoBehaviour
 
     public void MoneyTopic()
     {
-        policePanel.GetComponent<EMOpenCloseMotion>().Open(false);
+        policePanel.GetComponent<EMOpenCloseMotion>().Close(false);
         moneyPanel.SetActive(true);
         gemsPanel.SetActive(false);
         weaponPanel.SetActive(false);

@@ -13,8 +13,8 @@ namespace TrafficSystem
         public float maxSpeed = 30f;
         public float acceleration = 2f;
         public float turnSpeed = 120f;
-        public float currentSpeed;
-        public bool wheelsDisabled;
+        private float currentSpeed;
+        private bool wheelsDisabled;
         private Rigidbody rb;
 
         void Awake()

@@ -138,7 +138,7 @@ namespace UnityEngine.Purchasing
     public class Product
     {
         public readonly ProductDefinition definition;
-        public bool availableToPurchase { get; internal set; }
+        public bool availableToPurchase { get; private set; }
 
         internal Product(ProductDefinition definition)
         {

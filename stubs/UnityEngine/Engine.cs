@@ -60,7 +60,7 @@ namespace UnityEngine
             keysPressed.Add(key);
         }
 
-        /// <summary>Destroys everything and clears time and pending work: a fresh world.</summary>
+        /// <summary>Destroys everything and clears time, pending work and the package stand-ins' records: a fresh world.</summary>
         public static void Reset()
         {
             foreach (GameObject go in objects)
@@ -78,6 +78,12 @@ namespace UnityEngine
             Time.frameCount = 0;
             SceneManager.Clear();
             Physics.Clear();
+            AudioController.Reset();
+            ControlFreak2.CF2Input.Reset();
+            GooglePlayGames.PlayGamesPlatform.Reset();
+            Advertisements.Advertisement.Reset();
+            Monetization.Monetization.Reset();
+            Purchasing.UnityPurchasing.Reset();
         }
 
         public static void Run(float seconds)

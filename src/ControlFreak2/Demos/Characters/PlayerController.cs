@@ -24,8 +24,6 @@ namespace ControlFreak2.Demos.Characters
         [Header("Variables")]
         public float Speed = 6f;
         public float rotationSpeed = 10f;
-        private Vector3 moveDir;
-        private Vector3 aimDir;
         private Quaternion targetRotation;
 
         private Animator anim;
@@ -43,12 +41,6 @@ namespace ControlFreak2.Demos.Characters
             gameManager = FindObjectOfType<GameManagerScript>();
             teleporter = FindObjectOfType<TeleporterScript>();
             playerHealth = FindObjectOfType<PlayerHealth>();
-
-            // Past the first tutorial step the player has already changed out of the prison outfit.
-            if (PlayerPrefs.GetInt("tutorialCondition") != 0)
-            {
-                ChangeCloth();
-            }
         }
 
         void Update()
@@ -59,8 +51,8 @@ namespace ControlFreak2.Demos.Characters
                 return;
             }
 
-            moveDir = new Vector3(CF2Input.GetAxis("Horizontal"), 0, CF2Input.GetAxis("Vertical"));
-            aimDir = new Vector3(CF2Input.GetAxis("AimHorizontal"), 0, CF2Input.GetAxis("AimVertical"));
+            Vector3 moveDir = new Vector3(CF2Input.GetAxis("Horizontal"), 0, CF2Input.GetAxis("Vertical"));
+            Vector3 aimDir = new Vector3(CF2Input.GetAxis("AimHorizontal"), 0, CF2Input.GetAxis("AimVertical"));
 
             if (moveDir.sqrMagnitude > 0.01f)
             {
