@@ -502,7 +502,7 @@ namespace UnityEngine
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     bool serialized = f.IsPublic || f.IsDefined(typeof(SerializeField)) || t.Assembly == typeof(Engine).Assembly;
-                    if (serialized && !f.IsNotSerialized && !f.IsInitOnly)
+                    if (serialized && !f.IsDefined(typeof(NonSerializedAttribute)) && !f.IsInitOnly)
                     {
                         f.SetValue(to, CopyValue(f.GetValue(from), map));
                     }
@@ -534,7 +534,7 @@ namespace UnityEngine
                 }
                 return copy;
             }
-            if (value != null && !(value is string) && value.GetType().IsClass && value.GetType().IsSerializable && !(value.GetType().Namespace ?? "").StartsWith("System"))
+            if (value != null && !(value is string) && value.GetType().IsClass && value.GetType().IsDefined(typeof(SerializableAttribute), false) && !(value.GetType().Namespace ?? "").StartsWith("System"))
             {
                 object copy = Activator.CreateInstance(value.GetType());
                 CopyFields(value, copy, map);
