@@ -49,7 +49,7 @@ public static class CityBuilder
         Prefab(pedestrian);
 
         GameObject rival = Person("RivalGangster", "RivalGang", 0);
-        rival.GetComponent<Animator>().AddRepeatEvent("Shooting", 1f, "StartBullet");
+        rival.GetComponent<Animator>().AddRepeatEvent("Shooting", 1f, "StartBullet", null, "Death");
         rival.GetComponent<Animator>().AddOnceEvent("Falling", 2f, "GetUp");
         RivalGangScript gang = rival.AddComponent<RivalGangScript>();
         GangArms(gang, rival, 0, enemyBullets, drops);
@@ -61,7 +61,7 @@ public static class CityBuilder
 
         // Wave gangsters are spawned 3 above the ground; with no gravity here, body and guns sit 3 below the pivot.
         GameObject waveGangster = Person("WaveGangster", "WaveRivalGang", -3);
-        waveGangster.GetComponent<Animator>().AddRepeatEvent("Shooting", 1f, "StartBullet");
+        waveGangster.GetComponent<Animator>().AddRepeatEvent("Shooting", 1f, "StartBullet", null, "Death");
         GangsterWaveAI wave = waveGangster.AddComponent<GangsterWaveAI>();
         GangArms(wave, waveGangster, -3, enemyBullets, drops);
         wave.health = 1;
@@ -87,7 +87,7 @@ public static class CityBuilder
         for (int i = 0; i < 3; i++)
         {
             GameObject officer = Person("PoliceOfficer" + GunNames[i], "Police", 0);
-            officer.GetComponent<Animator>().AddRepeatEvent("Shooting", 1f, "StartBullet");
+            officer.GetComponent<Animator>().AddRepeatEvent("Shooting", 1f, "StartBullet", null, "Death");
             officer.GetComponent<Animator>().AddOnceEvent("Falling", 2f, "GetUp");
             GameObject gun = Make(GunNames[i], officer.transform, Vector3.zero);
             LawEnforcement law = officer.AddComponent<LawEnforcement>();

@@ -17,6 +17,7 @@ namespace UnityEngine
             public bool repeat;
             public string method;
             public GameObject target;
+            public string unless;
             [NonSerialized] public float elapsed;
             [NonSerialized] public bool fired;
         }
@@ -43,9 +44,10 @@ namespace UnityEngine
             return Parameters.TryGetValue(name, out object v) && v is int i ? i : 0;
         }
 
-        public void AddRepeatEvent(string boolParam, float interval, string method, GameObject target = null)
+        /// <summary>Host side: while boolParam is true (and the state that the bool unless names has not taken over), every interval seconds.</summary>
+        public void AddRepeatEvent(string boolParam, float interval, string method, GameObject target = null, string unless = null)
         {
-            clipEvents.Add(new ClipEvent { parameter = boolParam, interval = interval, repeat = true, method = method, target = target });
+            clipEvents.Add(new ClipEvent { parameter = boolParam, interval = interval, repeat = true, method = method, target = target, unless = unless });
         }
 
         public void AddOnceEvent(string boolParam, float delay, string method, GameObject target = null)
@@ -57,7 +59,7 @@ namespace UnityEngine
         {
             foreach (ClipEvent e in clipEvents.ToArray())
             {
-                if (!GetBool(e.parameter))
+                if (!GetBool(e.parameter) || e.unless != null && GetBool(e.unless))
                 {
                     e.elapsed = 0;
                     e.fired = false;
