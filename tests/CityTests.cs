@@ -12,11 +12,6 @@ using Object = UnityEngine.Object;
 /// <summary>The city's jobs (12 to 21), then the rules they rest on.</summary>
 public class CityTests : GameTest
 {
-    public CityTests()
-    {
-        UnityEngine.Random.InitState(7);
-    }
-
     static TrafficSystemManager Traffic
     {
         get { return Find<TrafficSystemManager>(); }
@@ -30,34 +25,6 @@ public class CityTests : GameTest
     static PlayerHealth Body
     {
         get { return Find<PlayerHealth>(); }
-    }
-
-    static GameObject Player
-    {
-        get { return Named("Player"); }
-    }
-
-    static string Money
-    {
-        get { return Find<ScoreManager>().moneyText.text; }
-    }
-
-    /// <summary>The object named NAME or PARENT/NAME, active or not.</summary>
-    static GameObject Named(string path)
-    {
-        string[] parts = path.Split('/');
-        return Engine.AllObjects.First(go => go.name == parts[parts.Length - 1]
-            && (parts.Length == 1 || go.transform.parent != null && go.transform.parent.name == parts[0]));
-    }
-
-    static bool Shown(string path)
-    {
-        return Named(path).activeInHierarchy;
-    }
-
-    static string Text(string name)
-    {
-        return Named(name).GetComponent<TextMeshProUGUI>().text;
     }
 
     static GameObject[] Clones(string tag)

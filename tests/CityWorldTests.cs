@@ -10,40 +10,9 @@ using Xunit;
 /// <summary>The city's world (jobs 22 to 29), then the rules they rest on: war, waves, income, pickups, tutorial steps.</summary>
 public class CityWorldTests : GameTest
 {
-    public CityWorldTests()
-    {
-        UnityEngine.Random.InitState(7);
-    }
-
-    static GameObject Player
-    {
-        get { return GameObject.FindGameObjectWithTag("Player"); }
-    }
-
-    static GameObject Named(string name)
-    {
-        return Engine.AllObjects.First(go => go.name == name);
-    }
-
-    static bool Shown(string name)
-    {
-        return Engine.AllObjects.Any(go => go.name == name && go.activeInHierarchy);
-    }
-
-    static string Text(string name)
-    {
-        GameObject go = Named(name);
-        return go.GetComponent<TMP_Text>()?.text ?? go.GetComponent<Text>().text;
-    }
-
     static bool BodyShown(string pickUp)
     {
         return Named(pickUp).transform.Find("Body").gameObject.activeSelf;
-    }
-
-    static string Money
-    {
-        get { return Text("Money"); }
     }
 
     static string Say(string format, params object[] args)
@@ -94,11 +63,6 @@ public class CityWorldTests : GameTest
     {
         WalkTo(-891.5f, 8);
         Do("click UseButton");
-    }
-
-    static float Bar(string name)
-    {
-        return Named(name).GetComponent<Slider>().value;
     }
 
     static string Icon
@@ -226,7 +190,7 @@ public class CityWorldTests : GameTest
             Assert.InRange((rival.transform.position - Player.transform.position).magnitude, 9, 10.5f);
             Assert.True(rival.GetComponent<Animator>().GetBool("Shooting"));
         }
-        Assert.InRange(Bar("HealthBar"), 1, 95);
+        Assert.InRange(Slider("HealthBar"), 1, 95);
         Assert.Empty(Engine.Errors);
     }
 
@@ -391,10 +355,10 @@ public class CityWorldTests : GameTest
         Do("wait 5");
         Shoot(5, "RivalGang");
         Do("wait 0.5");
-        float health = Bar("HealthBar");
+        float health = Slider("HealthBar");
         Do("wait 5");
 
-        Assert.Equal(health, Bar("HealthBar"));
+        Assert.Equal(health, Slider("HealthBar"));
     }
 
     // Gang war
@@ -531,10 +495,10 @@ public class CityWorldTests : GameTest
         LeaveHome();
         Named("HealthBar").GetComponent<Slider>().value = 40;
         WalkTo(-4, 16);
-        Assert.Equal(100, Bar("HealthBar"));
-        Assert.Equal(0, Bar("ArmorVest"));
+        Assert.Equal(100, Slider("HealthBar"));
+        Assert.Equal(0, Slider("ArmorVest"));
         WalkTo(4, 16);
-        Assert.Equal(100, Bar("ArmorVest"));
+        Assert.Equal(100, Slider("ArmorVest"));
         Assert.False(BodyShown("HealthPickUp"));
         Assert.False(BodyShown("ArmorPickUp"));
     }

@@ -14,24 +14,9 @@ using Video = UnityEngine.Monetization.Monetization;
 /// <summary>The main menu's jobs (1 to 11), then the rules they rest on.</summary>
 public class MenuTests : GameTest
 {
-    static string Money
-    {
-        get { return Find<ScoreManager>().moneyText.text; }
-    }
-
     static string Gems
     {
         get { return Find<ScoreManager>().gemsText.text; }
-    }
-
-    static bool Shown(string name)
-    {
-        return Engine.AllObjects.First(go => go.name == name).activeInHierarchy;
-    }
-
-    static float Slider(string name)
-    {
-        return Engine.AllObjects.First(go => go.name == name).GetComponent<Slider>().value;
     }
 
     /// <summary>What the stand-ins print while the commands run (the store, social and URL screens).</summary>
