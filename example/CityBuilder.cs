@@ -166,7 +166,7 @@ public static class CityBuilder
         weaponController.shotgunLocator = new Transform[5];
         for (int s = 0; s < 5; s++)
         {
-            Transform locator = Make("PelletLocator" + s, weapons.transform.GetChild(6), new Vector3(0, 0, 1)).transform;
+            Transform locator = Make("PelletLocator" + s, weaponController.projectileList[6].weapon.transform, new Vector3(0, 0, 1)).transform;
             locator.localRotation = Quaternion.Euler(0, -10 + 5 * s, 0);
             weaponController.shotgunLocator[s] = locator;
         }

@@ -330,7 +330,7 @@ public class CityWorldTests : GameTest
         Assert.True(bubble.GetBool("Appear"));
         Assert.Equal("ShopKeeperIcon", Icon);
         Do("wait 1");
-        Assert.InRange(Named("WeaponShopKeeper").transform.eulerAngles.y, 179, 181);
+        Assert.InRange(Named("WeaponShopKeeper").transform.rotation.eulerAngles.y, 179, 181);
         WalkTo(-31, 27);
         Assert.True(bubble.GetBool("Disappear"));
         Assert.True(Shown("Sewers"));

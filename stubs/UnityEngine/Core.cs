@@ -241,11 +241,6 @@ namespace UnityEngine
             return found.Length > 0 ? found[0] : null;
         }
 
-        public static GameObject FindWithTag(string tag)
-        {
-            return FindGameObjectWithTag(tag);
-        }
-
         public static GameObject[] FindGameObjectsWithTag(string tag)
         {
             var found = new List<GameObject>();
@@ -347,11 +342,6 @@ namespace UnityEngine
             return StartCoroutine((IEnumerator)m.Invoke(this, null));
         }
 
-        public void StopAllCoroutines()
-        {
-            coroutines.Clear();
-        }
-
         public void Invoke(string methodName, float time)
         {
             invokes.Add((methodName, Time.time + time));
@@ -400,29 +390,17 @@ namespace UnityEngine
         [NonSerialized] internal readonly List<Transform> children = new List<Transform>();
         [NonSerialized] public Vector3 localPosition;
         [NonSerialized] public Quaternion localRotation = Quaternion.identity;
-        [NonSerialized] public Vector3 localScale = new Vector3(1, 1, 1);
-
-        static Quaternion Inverse(Quaternion q)
-        {
-            return new Quaternion(-q.x, -q.y, -q.z, q.w);
-        }
 
         public Vector3 position
         {
             get { return parentTransform == null ? localPosition : parentTransform.position + parentTransform.rotation * localPosition; }
-            set { localPosition = parentTransform == null ? value : Inverse(parentTransform.rotation) * (value - parentTransform.position); }
+            set { localPosition = parentTransform == null ? value : Quaternion.Inverse(parentTransform.rotation) * (value - parentTransform.position); }
         }
 
         public Quaternion rotation
         {
             get { return parentTransform == null ? localRotation : parentTransform.rotation * localRotation; }
-            set { localRotation = parentTransform == null ? value : Inverse(parentTransform.rotation) * value; }
-        }
-
-        public Vector3 eulerAngles
-        {
-            get { return rotation.eulerAngles; }
-            set { rotation = Quaternion.Euler(value.x, value.y, value.z); }
+            set { localRotation = parentTransform == null ? value : Quaternion.Inverse(parentTransform.rotation) * value; }
         }
 
         public Vector3 forward
@@ -433,22 +411,13 @@ namespace UnityEngine
 
         public Vector3 right { get { return rotation * Vector3.right; } }
 
-        public Vector3 up { get { return rotation * Vector3.up; } }
-
         public Transform parent
         {
             get { return parentTransform; }
             set { SetParent(value, true); }
         }
 
-        public Transform root { get { return parentTransform == null ? this : parentTransform.root; } }
-
         public int childCount { get { return children.Count; } }
-
-        public void SetParent(Transform newParent)
-        {
-            SetParent(newParent, true);
-        }
 
         public void SetParent(Transform newParent, bool worldPositionStays)
         {
@@ -472,11 +441,6 @@ namespace UnityEngine
             Engine.ActivationChanged(before, Engine.ActiveTree(gameObject));
         }
 
-        public Transform GetChild(int index)
-        {
-            return children[index];
-        }
-
         public Transform Find(string childName)
         {
             foreach (Transform child in children)
@@ -494,33 +458,9 @@ namespace UnityEngine
             return rotation * direction;
         }
 
-        public Vector3 TransformPoint(Vector3 point)
-        {
-            return position + rotation * point;
-        }
-
         public void Translate(Vector3 translation)
         {
             position += rotation * translation;
-        }
-
-        public void Rotate(float x, float y, float z)
-        {
-            localRotation = localRotation * Quaternion.Euler(x, y, z);
-        }
-
-        public void LookAt(Vector3 worldPosition)
-        {
-            Vector3 dir = worldPosition - position;
-            if (dir != Vector3.zero)
-            {
-                rotation = Quaternion.LookRotation(dir);
-            }
-        }
-
-        public void LookAt(Transform target)
-        {
-            LookAt(target.position);
         }
 
         public IEnumerator GetEnumerator()

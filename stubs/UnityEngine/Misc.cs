@@ -312,16 +312,6 @@ namespace UnityEngine
             Console.WriteLine(message == null ? "Null" : message.ToString());
         }
 
-        public static void LogWarning(object message)
-        {
-            Log("[warning] " + message);
-        }
-
-        public static void LogError(object message)
-        {
-            Log("[error] " + message);
-        }
-
         public static void DrawLine(Vector3 start, Vector3 end, Color color)
         {
         }

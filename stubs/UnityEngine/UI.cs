@@ -21,16 +21,6 @@ namespace UnityEngine.Events
             (listeners ?? (listeners = new List<UnityAction>())).Add(call);
         }
 
-        public void RemoveListener(UnityAction call)
-        {
-            listeners?.Remove(call);
-        }
-
-        public void RemoveAllListeners()
-        {
-            listeners?.Clear();
-        }
-
         public void Invoke()
         {
             if (listeners == null)
@@ -52,16 +42,6 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction<T0> call)
         {
             (listeners ?? (listeners = new List<UnityAction<T0>>())).Add(call);
-        }
-
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            listeners?.Remove(call);
-        }
-
-        public void RemoveAllListeners()
-        {
-            listeners?.Clear();
         }
 
         public void Invoke(T0 arg0)
