@@ -512,9 +512,22 @@ public static class CityBuilder
     {
         GameObject road = Make(name, null, Vector3.zero);
         road.AddComponent<WayRoad>();
+        Waypoint previous = null;
         for (int i = 0; i < points.Length; i++)
         {
-            SpawnPoint(i.ToString(), road, points[i], tag, manager);
+            GameObject point = SpawnPoint(i.ToString(), road, points[i], tag, manager);
+            if (tag == "Waypoint")
+            {
+                // A sidewalk's points are linked for the people walking it.
+                Waypoint waypoint = point.AddComponent<Waypoint>();
+                waypoint.manager = manager;
+                waypoint.previousWaypoint = previous;
+                if (previous != null)
+                {
+                    previous.nextWaypoint = waypoint;
+                }
+                previous = waypoint;
+            }
         }
     }
 

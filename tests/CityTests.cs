@@ -689,4 +689,22 @@ public class CityTests : GameTest
         Do("wait 5");
         Assert.Equal("MainMenuScene", SceneManager.GetActiveScene().name);
     }
+
+    // Traffic
+
+    [Fact]
+    public void PedestrianTurnsRoundAtTheEndOfItsSidewalk()
+    {
+        SavedGame();
+        Load("Blockburg");
+        WayRoad sidewalk = Named("Sidewalk_North").GetComponent<WayRoad>();
+        Pedestrian walker = Spawn(Traffic.pedestrians[0], 25, 14).GetComponent<Pedestrian>();
+        walker.Waypoints = sidewalk;
+        walker.currentWaypoint = 3;
+        Do("wait 2");
+
+        Assert.True(walker.reverseDirection);
+        Assert.Equal(2, walker.currentWaypoint);
+        Assert.InRange(walker.transform.position.x, 20, 22);
+    }
 }

@@ -97,34 +97,19 @@ namespace TrafficSystem
         }
 
         /// <summary>
-        /// Steps along the road in the walking direction; at either end it turns round.
+        /// Steps to the reached waypoint's next one, or its previous one when walking backwards; at
+        /// either end of the road it turns round.
         /// </summary>
         void NextWaypoint()
         {
-            int count = Waypoints.waypoints.Count;
-            if (reverseDirection)
+            Waypoint point = Waypoints.waypoints[currentWaypoint].GetComponent<Waypoint>();
+            Transform next = reverseDirection ? point.GetPreviousWaypoint() : point.GetNextWaypoint();
+            if (next == null)
             {
-                currentWaypoint--;
+                reverseDirection = !reverseDirection;
+                next = reverseDirection ? point.GetPreviousWaypoint() : point.GetNextWaypoint();
             }
-            else
-            {
-                currentWaypoint++;
-            }
-
-            if (currentWaypoint >= count)
-            {
-                reverseDirection = true;
-                currentWaypoint = count - 2;
-            }
-            if (currentWaypoint < 0)
-            {
-                reverseDirection = false;
-                currentWaypoint = 1;
-            }
-            if (currentWaypoint < 0 || currentWaypoint >= count)
-            {
-                currentWaypoint = 0;
-            }
+            currentWaypoint = Waypoints.waypoints.IndexOf(next);
         }
 
         /// <summary>
