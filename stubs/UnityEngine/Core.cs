@@ -119,7 +119,6 @@ namespace UnityEngine
         {
             this.name = name;
             components.Add(new Transform { gameObject = this });
-            isPrefab = Engine.buildingPrefab;
             Engine.Register(this);
         }
 

@@ -12,21 +12,20 @@ namespace UnityEngine
     public static class Time
     {
         public static float time { get; internal set; }
-        public static float deltaTime { get { return Engine.Step_; } }
-        public static float fixedDeltaTime { get { return Engine.Step_; } }
+        public static float deltaTime { get { return Engine.FrameStep; } }
+        public static float fixedDeltaTime { get { return Engine.FrameStep; } }
         public static int frameCount { get; internal set; }
     }
 
     public static class Engine
     {
-        internal const float Step_ = 0.02f;
+        internal const float FrameStep = 0.02f;
         static readonly List<GameObject> objects = new List<GameObject>();
         static readonly Dictionary<string, Action> builders = new Dictionary<string, Action>();
         static readonly List<(Object obj, float time)> pendingDestroys = new List<(Object, float)>();
         static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
         static string pendingScene;
         static bool building;
-        internal static bool buildingPrefab;
         internal static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> keysPressed = new HashSet<KeyCode>();
 
@@ -88,7 +87,7 @@ namespace UnityEngine
 
         public static void Run(float seconds)
         {
-            for (int i = 0; i < Math.Round(seconds / Step_); i++)
+            for (int i = 0; i < Math.Round(seconds / FrameStep); i++)
             {
                 Step();
             }
@@ -100,16 +99,16 @@ namespace UnityEngine
             keysDown.Clear();
             keysDown.UnionWith(keysPressed);
             keysPressed.Clear();
-            Time.time += Step_;
+            Time.time += FrameStep;
             Time.frameCount++;
-            ForEachScript(mb => !mb.started, mb =>
+            ForEachScript(mb => mb.enabled && !mb.started, mb =>
             {
                 mb.started = true;
                 Send(mb, "Start");
             });
-            ForEachScript(mb => mb.started, mb => Send(mb, "FixedUpdate"));
-            Physics.Simulate(Step_);
-            ForEachScript(mb => mb.started, mb => Send(mb, "Update"));
+            ForEachScript(mb => mb.enabled && mb.started, mb => Send(mb, "FixedUpdate"));
+            Physics.Simulate(FrameStep);
+            ForEachScript(mb => mb.enabled && mb.started, mb => Send(mb, "Update"));
             ForEachScript(mb => true, RunTimers);
             foreach (GameObject go in Live())
             {
@@ -167,7 +166,6 @@ namespace UnityEngine
             finally
             {
                 building = false;
-                buildingPrefab = false;
             }
             SceneManager.SetActive(name);
             foreach (GameObject go in objects.ToList())
@@ -191,7 +189,7 @@ namespace UnityEngine
             {
                 foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
                 {
-                    if (mb.enabled && mb.awoken && go.InScene && !mb.destroyed && which(mb))
+                    if (mb.awoken && go.InScene && !mb.destroyed && which(mb))
                     {
                         act(mb);
                     }
@@ -466,7 +464,7 @@ namespace UnityEngine
 
         static GameObject CopyTree(GameObject source, Dictionary<Object, Object> map)
         {
-            var copy = new GameObject(source.name) { tag = source.tag, layer = source.layer, isPrefab = false };
+            var copy = new GameObject(source.name) { tag = source.tag, layer = source.layer };
             copy.SetActive(source.activeSelf);
             map[source] = copy;
             map[source.transform] = copy.transform;
