@@ -25,6 +25,7 @@ public class ExplodingProjectile : MonoBehaviour
 
     void OnEnable()
     {
+        previousPosition = transform.position;
         transform.GetComponent<Rigidbody>().WakeUp();
         // Lifetime cap of one second for bullets that hit nothing. The string must match the
         // method name.

@@ -250,7 +250,7 @@ public class Health : MonoBehaviour
     {
         //ACHIVEMENTS
         GooglePlayManager.IncrementAchivement("ACHIEVEMENT_ID_DRIVE1", 1);
-        playerController = FindObjectOfType<PlayerController>();
+        playerController = FindObjectOfType<PlayerController>(true);
         // The action button is hidden only when the wrecked car is the one the player has
         // selected.
         if (playerController.selectedCar != null && ReferenceEquals(gameObject, playerController.selectedCar))
@@ -267,7 +267,7 @@ public class Health : MonoBehaviour
     {
         //ACHIVEMENTS
         GooglePlayManager.IncrementAchivement("ACHIEVEMENT_ID_DRIVE1", 1);
-        playerController = FindObjectOfType<PlayerController>();
+        playerController = FindObjectOfType<PlayerController>(true);
         if (playerController.selectedCar != null && ReferenceEquals(gameObject, playerController.selectedCar))
         {
             playerController.carButton.SetActive(false);
@@ -283,7 +283,7 @@ public class Health : MonoBehaviour
     {
         //ACHIVEMENTS
         GooglePlayManager.IncrementAchivement("ACHIEVEMENT_ID_DRIVE1", 1);
-        playerController = FindObjectOfType<PlayerController>();
+        playerController = FindObjectOfType<PlayerController>(true);
         if (playerController.selectedCar != null && ReferenceEquals(gameObject, playerController.selectedCar))
         {
             playerController.carButton.SetActive(false);

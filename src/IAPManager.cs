@@ -134,6 +134,9 @@ public class IAPManager : MonoBehaviour, IStoreListener
 
     public PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs args)
     {
+        // The store keeps the first IAPManager as its listener, so the loaded scene's own are used.
+        scoreManager = FindObjectOfType<ScoreManager>();
+        adsController = FindObjectOfType<AdsController>();
         if (String.Equals(args.purchasedProduct.definition.id, gems_20, StringComparison.Ordinal))
         {
             scoreManager.gems += 20;

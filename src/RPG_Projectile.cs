@@ -27,6 +27,7 @@ public class RPG_Projectile : MonoBehaviour
     }
     void OnEnable()
     {
+        previousPosition = transform.position;
         transform.GetComponent<Rigidbody>().WakeUp();
         // The rocket hides itself after 0.5 s if it has hit nothing; OnDisable cancels this so a
         // pooled rocket does not hide early on reuse.

@@ -201,6 +201,31 @@ public class CityTests : GameTest
         Assert.Empty(Engine.Errors);
     }
 
+    [Fact]
+    public void TheSceneCarLeavingFreesNoSlotUnderACarLimitOfOne()
+    {
+        SavedGame();
+        PlayerPrefs.SetInt("CarSpawnLimit", 1);
+        PlayerPrefs.SetInt("ParkedCarSpawnLimit", 0);
+        PlayerPrefs.SetInt("PedSpawnLimit", 1);
+        Load("Blockburg");
+        int cars = 0;
+        foreach (float z in new[] { 1f, -1f })
+        {
+            Stick("Move", new Vector3(0, 0, z));
+            for (int i = 0; i < 130; i++)
+            {
+                Do("wait 0.1");
+                cars = Math.Max(cars, Clones("Vehicle").Length);
+            }
+        }
+        Do("stick Move 0 0");
+
+        Assert.DoesNotContain(Engine.AllObjects, go => go.name == "TutorialCar");
+        Assert.Equal(1, cars);
+        Assert.Equal(Clones("Vehicle").Length, Traffic.curVehicleSpawned);
+    }
+
     // Job 15
     [Fact]
     public void Fire1ShootsThePistolWhileItHasAmmoAndESwitches()
@@ -614,6 +639,29 @@ public class CityTests : GameTest
         Assert.Equal(1, Find<ScoreManager>().totalKills);
     }
 
+    [Theory]
+    [InlineData(1)]
+    [InlineData(5)]
+    public void AReusedBulletOrRocketSweepsOnlyFromItsFirePoint(int weapon)
+    {
+        SavedGame(weapon, 10);
+        Load("Blockburg");
+        Do("click WeaponButton");
+        Do("stick Aim -1 0");
+        Do("wait 0.5");
+        Fire(1);
+        Do("wait 1");
+        Health car = Spawn(Traffic.vehicles[0], -10, -40);
+        float health = car.healthPoints;
+        Do("stick Aim 1 0");
+        Do("wait 0.5");
+        Fire(1);
+        Do("wait 1");
+
+        Assert.Equal(health, car.healthPoints);
+        Assert.Empty(Engine.Errors);
+    }
+
     [Fact]
     public void ShotgunSpendsOneRoundOnFivePellets()
     {
@@ -655,6 +703,26 @@ public class CityTests : GameTest
         Assert.Equal(2, Traffic.currentKills);
         Do("wait 2");
         Assert.Equal(3, Traffic.currentKills);
+    }
+
+    [Fact]
+    public void ACarWreckedWhileThePlayerDrivesAnotherIsRemovedAndCounted()
+    {
+        SavedGame();
+        Load("Blockburg");
+        Walk(0, 1, 6);
+        Do("click CarButton");
+        Health car = Spawn(Traffic.vehicles[0], -20, -35);
+        Do("wait 0.1");
+        car.damageDealing = 0.5f;
+        car.Damage();
+        car.Damage();
+        Do("wait 2.1");
+
+        Assert.Equal(1, Traffic.currentKills);
+        Do("wait 10");
+        Assert.True(car == null);
+        Assert.Empty(Engine.Errors);
     }
 
     [Theory]

@@ -581,6 +581,14 @@ public class CityWorldTests : GameTest
     }
 
     [Fact]
+    public void AGameResumedFromStepOneWearsTheStreetClothes()
+    {
+        Saved(1);
+        Assert.True(Shown("StreetCloth"));
+        Assert.False(Shown("PrisonCloth"));
+    }
+
+    [Fact]
     public void WinningTheMissionWarSavesStepFourAndTheHomieEndsTheTutorial()
     {
         Saved(2, 4, 100);

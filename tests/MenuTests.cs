@@ -286,6 +286,24 @@ public class MenuTests : GameTest
     }
 
     [Fact]
+    public void ASavedPedestrianLimitAloneLeavesTheCarLimitsAsTheSceneSetsThem()
+    {
+        PauseInTheCity();
+        Do("click SettingsButton");
+        Do("slide PedestrianTraffic 4");
+        Do("click SettingsButton");
+        Do("click ExitButton");
+        Do("click PlayButton");
+        Do("wait 0.1");
+
+        var traffic = Find<TrafficSystemManager>();
+        Assert.Equal(4, traffic.maxPedSpawnLimit);
+        Assert.Equal(6, traffic.maxCarSpawnLimit);
+        Assert.Equal(4, traffic.maxParkedCarSpawnLimit);
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
     public void ResetSavingsForgetsMoneyAndSettings()
     {
         PlayerPrefs.SetInt("money", 900);
@@ -381,18 +399,21 @@ public class MenuTests : GameTest
     public void PaidGemPacksAddTheirGemsAndRemoveAdsForGood()
     {
         Load("MainMenuScene");
+        Load("Blockburg");
+        Load("MainMenuScene");
         UnityPurchasing.CompletePurchaseForTest("offer_1");
         Assert.Equal("20", Gems);
         UnityPurchasing.CompletePurchaseForTest("offer_2");
         Assert.Equal("60", Gems);
         UnityPurchasing.CompletePurchaseForTest("offer_3");
         Assert.Equal("120", Gems);
+        Assert.Equal(120, PlayerPrefs.GetInt("gems"));
+        Do("click VideoButton");
+        Assert.Empty(Video.Shown);
 
         Restart("MainMenuScene");
         Assert.Equal("120", Gems);
         Assert.Empty(Advertisement.Banner.Shown);
-        Do("click VideoButton");
-        Assert.Empty(Video.Shown);
     }
 
     // Ads

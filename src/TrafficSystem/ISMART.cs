@@ -76,7 +76,7 @@ namespace TrafficSystem
                 {
                     manager.curParkedCarSpawned--;
                 }
-                else
+                else if (Waypoints != null)
                 {
                     manager.curVehicleSpawned--;
                 }

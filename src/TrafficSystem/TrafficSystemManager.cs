@@ -52,8 +52,8 @@ namespace TrafficSystem
             //This is just to set all the usual parameters
             if (PlayerPrefs.GetInt("PedSpawnLimit") != 0)
             {
-                maxCarSpawnLimit = PlayerPrefs.GetInt("CarSpawnLimit");
-                maxParkedCarSpawnLimit = PlayerPrefs.GetInt("ParkedCarSpawnLimit");
+                maxCarSpawnLimit = PlayerPrefs.GetInt("CarSpawnLimit", maxCarSpawnLimit);
+                maxParkedCarSpawnLimit = PlayerPrefs.GetInt("ParkedCarSpawnLimit", maxParkedCarSpawnLimit);
                 maxPedSpawnLimit = PlayerPrefs.GetInt("PedSpawnLimit");
             }
         }

@@ -73,22 +73,22 @@ namespace UnityEngine
             Engine.Destroy(obj, t);
         }
 
-        public static T FindObjectOfType<T>() where T : Object
+        public static T FindObjectOfType<T>(bool includeInactive = false) where T : Object
         {
-            T[] found = FindObjectsOfType<T>();
+            T[] found = FindObjectsOfType<T>(includeInactive);
             return found.Length > 0 ? found[0] : null;
         }
 
-        public static T[] FindObjectsOfType<T>() where T : Object
+        public static T[] FindObjectsOfType<T>(bool includeInactive = false) where T : Object
         {
             var found = new List<T>();
             foreach (GameObject go in Engine.AllObjects)
             {
-                if (typeof(T) == typeof(GameObject) && go.activeInHierarchy)
+                if (typeof(T) == typeof(GameObject) && (includeInactive || go.activeInHierarchy))
                 {
                     found.Add(go as T);
                 }
-                if (go.activeInHierarchy)
+                if (includeInactive || go.activeInHierarchy)
                 {
                     foreach (Component c in go.components)
                     {

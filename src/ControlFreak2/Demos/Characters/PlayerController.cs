@@ -41,6 +41,10 @@ namespace ControlFreak2.Demos.Characters
             gameManager = FindObjectOfType<GameManagerScript>();
             teleporter = FindObjectOfType<TeleporterScript>();
             playerHealth = FindObjectOfType<PlayerHealth>();
+            if (PlayerPrefs.GetInt("tutorialCondition") != 0)
+            {
+                ChangeCloth();
+            }
         }
 
         void Update()
