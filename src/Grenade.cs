@@ -55,6 +55,7 @@ public class Grenade : MonoBehaviour
 
     void Explode()
     {
+        FindObjectOfType<CameraShake>().ShakeCamera();
         Instantiate(explosionEffect, new Vector3(gameObject.transform.position.x,
             1, gameObject.transform.position.z),
          Quaternion.Euler(90, 0, -180));

@@ -349,6 +349,7 @@ public class Health : MonoBehaviour
     //SPAWN VEHICLE EXPLOSION
     public void spawnExplosion()
     {
+        FindObjectOfType<CameraShake>().ShakeCamera();
         // Same overwrite pattern; a repeat explosion would clone the spawned effect.
         explosion = Instantiate(explosion, gameObject.transform.position,
         Quaternion.Euler(90, 0, -180));

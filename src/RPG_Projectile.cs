@@ -78,6 +78,7 @@ public class RPG_Projectile : MonoBehaviour
 
     void Explode()
     {
+        FindObjectOfType<CameraShake>().ShakeCamera();
         Instantiate(explosionPrefab, new Vector3(gameObject.transform.position.x, 1f, gameObject.transform.position.z), Quaternion.Euler(90f, 0f, -180f));
         // The sphere is centered on the impact point because the rocket was moved there just
         // before.

@@ -113,7 +113,7 @@ public class TeleporterScript : MonoBehaviour
         {
             button.GetComponent<Image>().sprite = Image[2];
         }
-        if (currentTeleport.name =="HomeExit")
+        if (currentTeleport.name =="HomeExit" || currentTeleport.name == "HomeEnterance")
         {
             button.GetComponent<Image>().sprite = Image[0];
         }

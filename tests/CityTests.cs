@@ -27,6 +27,11 @@ public class CityTests : GameTest
         get { return Find<PlayerHealth>(); }
     }
 
+    static bool CameraShaken
+    {
+        get { return Named("Main Camera").GetComponent<Animator>().GetBool("CameraShakeTrigger"); }
+    }
+
     static GameObject[] Clones(string tag)
     {
         return Engine.AllObjects.Where(go => go.tag == tag && go.name.EndsWith("(Clone)")).ToArray();
@@ -293,9 +298,11 @@ public class CityTests : GameTest
         Until(() => Shown("TutorialCar/Fire"), 2);
         Do("release Fire1");
         Assert.False(Shown("TutorialCar/Smoke"));
+        Assert.False(CameraShaken);
 
         Do("wait 2");
         Assert.Contains(Engine.AllObjects, go => go.name == "Explosion(Clone)");
+        Assert.True(CameraShaken);
         Assert.Equal(1, Traffic.currentKills);
         Do("wait 10");
         Assert.True(car == null);
@@ -342,6 +349,7 @@ public class CityTests : GameTest
         Do("hold Fire1");
         Until(() => Body.HealthBar.value < 100, 1);
         Assert.Equal(70, Body.HealthBar.value);
+        Assert.True(CameraShaken);
         Until(() => Body.isDead, 2);
         Do("release Fire1");
 
@@ -617,7 +625,9 @@ public class CityTests : GameTest
         Fire(1);
         Do("wait 2.6");
         Assert.Equal(1, near.healthPoints);
+        Assert.False(CameraShaken);
         Do("wait 0.2");
+        Assert.True(CameraShaken);
 
         Assert.True(near.GetComponent<Animator>().GetBool("Death"));
         Assert.Equal(1, passed.healthPoints);

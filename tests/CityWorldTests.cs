@@ -280,7 +280,10 @@ public class CityWorldTests : GameTest
         Assert.Same(Player.transform, Named("Spawner").transform.parent);
         Assert.Single(GameObject.FindGameObjectsWithTag("Pedestrian"));
 
+        WalkTo(-12, 19.5f);
+        Assert.Equal("ShopKeeperIcon", Icon);
         WalkTo(-18.5f, -5);
+        Assert.Equal("DoorIcon", Icon);
         Do("click UseButton");
         Assert.Equal(new Vector3(-894, 0, 8), Player.transform.position);
         Assert.Equal("MusicTrack_3", AudioController.MusicId);
@@ -336,10 +339,6 @@ public class CityWorldTests : GameTest
         Assert.True(Shown("Sewers"));
         Assert.False(Shown("SewersPointer"));
         Assert.Equal(Player.transform.position + new Vector3(0, 40, 0), Named("HeightCamera").transform.position);
-
-        // Nothing in the game calls the shake (an animation event would): the call stands for it.
-        Find<CameraShake>().ShakeCamera();
-        Assert.True(Named("Main Camera").GetComponent<Animator>().GetBool("CameraShakeTrigger"));
         Assert.Empty(Engine.Errors);
     }
 
