@@ -231,6 +231,23 @@ public class CityTests : GameTest
         Assert.Equal(Clones("Vehicle").Length, Traffic.curVehicleSpawned);
     }
 
+    [Fact]
+    public void ASpawnPointStaysBlockedWhileACarStandsOnItWhoeverElseIsThere()
+    {
+        SavedGame();
+        Load("Blockburg");
+        WaypointsScript point = Named("Road_EW/0").GetComponent<WaypointsScript>();
+        Health car = Spawn(Traffic.vehicles[0], -40, 10);
+        Health walker = Spawn(Traffic.pedestrians[0], -40, 10);
+        Do("wait 0.1");
+        Assert.True(point.waypointOccupied);
+
+        car.transform.position = new Vector3(-40, 0, 30);
+        walker.transform.position = new Vector3(-40, 0, -10);
+        Do("wait 0.1");
+        Assert.False(point.waypointOccupied);
+    }
+
     // Job 15
     [Fact]
     public void Fire1ShootsThePistolWhileItHasAmmoAndESwitches()

@@ -84,8 +84,7 @@ namespace TrafficSystem
             }
         }
         /// <summary>
-        /// Any non-vehicle collider staying in the trigger clears the flag, so the last collider
-        /// processed in a frame decides whether the point counts as blocked.
+        /// The point counts as blocked while a vehicle stays in the trigger, until one leaves it.
         /// </summary>
         void OnTriggerStay(Collider other)
         {
@@ -93,7 +92,11 @@ namespace TrafficSystem
             {
                 waypointOccupied = true;
             }
-            else
+        }
+
+        void OnTriggerExit(Collider other)
+        {
+            if (other.CompareTag("Vehicle"))
             {
                 waypointOccupied = false;
             }
