@@ -560,13 +560,12 @@ public static class CityBuilder
         return go;
     }
 
-    /// <summary>A pooled projectile: inactive, with its Rigidbody and a small collider on the Bullets layer.</summary>
+    /// <summary>A pooled projectile, active as a prefab asset is: its Rigidbody and a small collider on the Bullets layer.</summary>
     static GameObject Projectile(string name)
     {
         GameObject go = Make(name, null, Vector3.zero, null, "Bullets");
         go.AddComponent<Rigidbody>();
         Shape<SphereCollider>(go, 0.1f, false);
-        go.SetActive(false);
         return go;
     }
 

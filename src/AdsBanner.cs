@@ -51,7 +51,7 @@ public class AdsBanner : MonoBehaviour
     {
         if(scene.name == "MainMenuScene" && !adsController.adsDisabled)
         {
-            Advertisement.Banner.Show();
+            Advertisement.Banner.Show(bannerPlacement);
         }
     }
 }

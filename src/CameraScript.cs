@@ -65,7 +65,11 @@ public class CameraScript : MonoBehaviour
 
     public void FindPlayer()
     {
-        targetTransform = GameObject.FindGameObjectWithTag("Player").transform;
+        GameObject player = GameObject.FindGameObjectWithTag("Player");
+        if (player != null)
+        {
+            targetTransform = player.transform;
+        }
     }
 
     public void CarButton()

@@ -34,6 +34,7 @@ public class GameManagerScript : MonoBehaviour
     public int countdown;
     public int condition;
     public bool missionIsActive;
+    Coroutine countdownCoroutine;
     public void Start()
     {
         scoreManager = FindObjectOfType<ScoreManager>();
@@ -56,11 +57,9 @@ public class GameManagerScript : MonoBehaviour
     public void TerritoryStatus()
     {
         //start gang war
-        if (RivalGangKills == 4 && player.GetComponent<PlayerController>().currentTerritory != null && gangWarStart==false && selctedTerritory.GetComponent<TerritoryScript>().spriteIndex != 1)
+        if (RivalGangKills == 4 && player.GetComponent<PlayerController>().currentTerritory != null && gangWarStart==false && player.GetComponent<PlayerController>().currentTerritory.GetComponent<TerritoryScript>().spriteIndex != 1)
         {
-            // Retarget the war to the territory the player is in now; the check above reads the
-            // previously selected one, so that field must already be assigned before the fourth
-            // kill.
+            // Retarget the war to the territory the player is in now.
             selctedTerritory = player.GetComponent<PlayerController>().currentTerritory;
             gangWarStart = true;
             trafficSpawner.instantiateGangsterOnEnter = false;
@@ -189,7 +188,11 @@ public class GameManagerScript : MonoBehaviour
     {
         insideTerritory = false;
         RivalGangKills = 0;
-        StartCoroutine(StartCountdown());
+        if (countdownCoroutine != null)
+        {
+            StopCoroutine(countdownCoroutine);
+        }
+        countdownCoroutine = StartCoroutine(StartCountdown());
     }
     public IEnumerator StartCountdown()
     {

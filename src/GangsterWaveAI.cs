@@ -109,9 +109,7 @@ public class GangsterWaveAI : MonoBehaviour
             // Bullets are pooled once here: bulletsAmount caps how many can be in flight at once,
             // and StartBullet reuses an inactive one rather than instantiating.
             GameObject obj = (GameObject)Instantiate(bullet[Type]);
-            // This deactivates the prefab asset itself, not the new clone, so clones made on later
-            // iterations start inactive.
-            bullet[Type].SetActive(false);
+            obj.SetActive(false);
             bulletList.Add(obj);
             obj.transform.parent = this.gameObject.transform;
             // The projectile keeps its owner so it can reparent itself back here after flying
@@ -142,18 +140,19 @@ public class GangsterWaveAI : MonoBehaviour
                 // straight ahead the sum can cancel toward zero.
                 dir += hitFront.normal;
             }
-            Vector3 right = transform.position;
-            Vector3 left = transform.position;
-            // The ray named right starts one unit toward negative world x, whatever way the
-            // gangster faces.
-            right.x--;
-            left.x++;
+            Vector3 right = transform.position + transform.right;
+            Vector3 left = transform.position - transform.right;
             Vector3 fwd = transform.TransformDirection(Vector3.forward);
             fwd *= raySize;
             Debug.DrawRay(transform.position + new Vector3(0, 1, 0), fwd, Color.white);
             if (Physics.Raycast(right, transform.forward, out hitFront, raySize, HitLayer) && hitFront.transform != transform)
             {
                 Debug.DrawLine(right, (hitFront.point), Color.red);
+                dir += hitFront.normal;
+            }
+            if (Physics.Raycast(left, transform.forward, out hitFront, raySize, HitLayer) && hitFront.transform != transform)
+            {
+                Debug.DrawLine(left, (hitFront.point), Color.red);
                 dir += hitFront.normal;
             }
 

@@ -83,8 +83,9 @@ public class Health : MonoBehaviour
                 VehicleGetIntoTheWater();
                 if (gameObject.tag == "UsedCar")
                 {
-                    playerController = FindObjectOfType<PlayerController>();
-                    playerController.carButton.SetActive(false);
+                    playerController = FindObjectOfType<PlayerController>(true);
+                    if (ReferenceEquals(gameObject, playerController.selectedCar))
+                        playerController.carButton.SetActive(false);
                 }
             }
         }    

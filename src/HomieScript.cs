@@ -142,7 +142,7 @@ public class HomieScript : MonoBehaviour
     void EnterCar()
     {
         transform.position = new Vector3(home.transform.position.x, home.transform.position.y, home.transform.position.z);
-        transform.rotation = new Quaternion(0, 164, 0, 0);
+        transform.rotation = Quaternion.Euler(0, 164, 0);
         textBubble.transform.position = new Vector3(-901, 7, 8);
         targetIndex = 0;
         anim.SetInteger("MoveState", 0);

@@ -68,9 +68,7 @@ public class LawEnforcement : MonoBehaviour
         for (int i = 0; i < bulletsAmount; i++)
         {
             GameObject obj = (GameObject)Instantiate(bullet);
-            // This deactivates the prefab asset, not the new copy, so copies made after the first
-            // call are instantiated inactive.
-            bullet.SetActive(false);
+            obj.SetActive(false);
             bulletList.Add(obj);
             obj.transform.parent = gameObject.transform;
             obj.GetComponent<ExplodingProjectile>().parentObj = obj.transform.parent;
@@ -90,8 +88,8 @@ public class LawEnforcement : MonoBehaviour
     {
         if (!isDisable && !isDead)
         {
-            // The three rays below only adjust dir, and dir is then overwritten on the next step,
-            // so they have no effect on movement; only the debug lines show up.
+            // The three rays below bend dir away from buildings.
+            dir = (target.position - transform.position).normalized;
             RaycastHit hit;
             if (Physics.Raycast(transform.position, transform.forward, out hit, 5, layer_mask))
             {
@@ -102,12 +100,8 @@ public class LawEnforcement : MonoBehaviour
                 }
             }
 
-            Vector3 left = transform.position;
-            Vector3 right = transform.position;
-            // Side rays are offset on world X, not on the unit's own right axis, so they point
-            // sideways only when it faces along Z.
-            left.x -= 2;
-            right.x += 2;
+            Vector3 left = transform.position - transform.right * 2;
+            Vector3 right = transform.position + transform.right * 2;
 
             if (Physics.Raycast(left, transform.forward, out hit, 5, layer_mask))
             {
@@ -125,8 +119,6 @@ public class LawEnforcement : MonoBehaviour
                     dir -= hit.normal * 5;
                 }
             }
-
-            dir = (target.position - transform.position).normalized;
 
             if (!runAway)
             {

@@ -219,9 +219,14 @@ public class MainMenuController : MonoBehaviour
     private void OnEnable()
     {
 
-        // Never unsubscribed in this class. currentScene and interfaceManager are filled only by
-        // this callback, so they are empty until a scene load is seen after enabling.
+        // currentScene and interfaceManager are filled only by this callback, so they are empty
+        // until a scene load is seen after enabling.
         SceneManager.sceneLoaded += OnSceneLoaded;
+    }
+
+    private void OnDisable()
+    {
+        SceneManager.sceneLoaded -= OnSceneLoaded;
     }
 
     void OnSceneLoaded(Scene scene, LoadSceneMode mode)

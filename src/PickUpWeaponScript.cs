@@ -102,8 +102,7 @@ public class PickUpWeaponScript : MonoBehaviour
                 // clone the spawned effect.
                 Effect = (GameObject)Instantiate(Effect, new Vector3(gameObject.transform.position.x, 2.6f, gameObject.transform.position.z), Quaternion.Euler(-90, 0, 0));
 
-                // Only weapon slots 1, 2, 3 and 7 are handled; for any other index
-                // weaponController stays unset before the refresh call below.
+                // Only weapon slots 1, 2, 3 and 7 are handled.
                 if (index == 1)
                 {
                     PickUpWeapon();
@@ -123,7 +122,7 @@ public class PickUpWeaponScript : MonoBehaviour
                 {
                     PickUpWeapon();
                 }
-                weaponController.RefreshBulletCounter();
+                FindObjectOfType<WeaponController>().RefreshBulletCounter();
                 ClockStone.AudioObject ao = AudioController.Play("WeaponChange");
             }
         }

@@ -88,7 +88,7 @@ public class RivalGangScript : MonoBehaviour
         for (int i = 0; i < bulletsAmount; i++)
         {
             GameObject obj = Instantiate(bullet[Type]);
-            bullet[Type].SetActive(false);
+            obj.SetActive(false);
 
             bulletList.Add(obj);
             obj.transform.parent = gameObject.transform;
@@ -116,20 +116,17 @@ public class RivalGangScript : MonoBehaviour
                 AudioController.PlayMusic("MusicTrack_4");
             }
 
+            dir = (target.position - transform.position).normalized;
             RaycastHit hit;
-            // Building hits within 5 units push dir along the surface normal; the side rays are
-            // offset on world X, not local right.
+            // Building hits within 5 units push dir along the surface normal.
             if (Physics.Raycast(transform.position, transform.forward, out hit, 5, layer_mask) && hit.transform != transform)
             {
                 Debug.DrawLine(transform.position, hit.point, Color.red);
                 dir += hit.normal * 5;
             }
 
-            Vector3 leftRayPosition = transform.position;
-            Vector3 rightRayPosition = transform.position;
-
-            leftRayPosition.x -= 2;
-            rightRayPosition.x += 2;
+            Vector3 leftRayPosition = transform.position - transform.right * 2;
+            Vector3 rightRayPosition = transform.position + transform.right * 2;
 
             if (Physics.Raycast(leftRayPosition, transform.forward, out hit, 5, layer_mask) && hit.transform != transform)
             {
@@ -143,10 +140,6 @@ public class RivalGangScript : MonoBehaviour
                 Debug.DrawLine(rightRayPosition, hit.point, Color.red);
                 dir += hit.normal * 5;
             }
-
-            // dir is overwritten here with the plain direction to the target, so the avoidance
-            // added above has no effect on the rotation.
-            dir = (target.position - transform.position).normalized;
 
             if (!runAway)
             {

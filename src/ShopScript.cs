@@ -97,6 +97,7 @@ public class ShopScript : MonoBehaviour
     public void BribePolice()
     {
         trafficSystemManager = FindObjectOfType<TrafficSystemManager>();
+        int moneyBefore = scoreManager.money;
 
         // Tiers: 1-10 kills costs 500, 11-20 costs 700, 21-30 costs 900, 31-39 costs 1100, 40 (the
         // cap) costs 1500. These match the price text set in TrafficSystemManager.Wantedlevel.
@@ -157,9 +158,8 @@ public class ShopScript : MonoBehaviour
             }
         }
         
-        // Compares against 500, the lowest tier, after any payment. A player who just paid and is
-        // left with under 500 also sees the panel.
-        if (trafficSystemManager.currentKills>0 && scoreManager.money < 500)
+        // Shown when a tier was due and nothing was paid.
+        if (trafficSystemManager.currentKills>0 && scoreManager.money == moneyBefore)
         {
             insufficientPanel.SetActive(true);
         }
@@ -201,6 +201,11 @@ public class ShopScript : MonoBehaviour
     private void OnEnable()
     {
         SceneManager.sceneLoaded += OnSceneLoaded;
+    }
+
+    private void OnDisable()
+    {
+        SceneManager.sceneLoaded -= OnSceneLoaded;
     }
 
     /// <summary>

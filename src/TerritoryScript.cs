@@ -41,6 +41,7 @@ public class TerritoryScript : MonoBehaviour
     public void TerritoryStatus()
     {
         PlayerPrefs.SetInt(gameObject.name, 1);
+        spriteIndex = 1;
         m_SpriteRenderer.sprite = sprites[spriteIndex];
         tag = "PlayersGangTerritory";
         incomeKepper.SetActive(true);

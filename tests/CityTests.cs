@@ -248,6 +248,25 @@ public class CityTests : GameTest
         Assert.False(point.waypointOccupied);
     }
 
+    [Fact]
+    public void EveryShooterPoolsItsShotsInactiveAndLeavesThePrefabsActive()
+    {
+        SavedGame();
+        Load("Blockburg");
+        GameObject officer = Traffic.Law_Car[0].GetComponent<PoliceCar>().lawEnforcement;
+        GameObject wave = Find<GangsterWaveSpawner>().gangsters;
+        foreach (GameObject shooter in new[] { officer, Traffic.Gangster[0], wave })
+        {
+            Spawn(shooter, 0, -20);
+        }
+        Do("wait 0.02");
+
+        Assert.All(Engine.AllObjects.Where(go => go.layer == LayerMask.NameToLayer("Bullets")), go => Assert.False(go.activeSelf));
+        Assert.True(officer.GetComponent<LawEnforcement>().bullet.activeSelf);
+        Assert.All(wave.GetComponent<GangsterWaveAI>().bullet, b => Assert.True(b.activeSelf));
+        Assert.All(Weapons.projectileList.Skip(1), p => Assert.True(p.bulletPrefab.activeSelf));
+    }
+
     // Job 15
     [Fact]
     public void Fire1ShootsThePistolWhileItHasAmmoAndESwitches()

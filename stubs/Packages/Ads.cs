@@ -30,17 +30,12 @@ namespace UnityEngine.Advertisements
 
         public static class Banner
         {
-            /// <summary>Host-readable: the placement of every banner shown ("" for the default one).</summary>
+            /// <summary>Host-readable: the placement of every banner shown.</summary>
             public static readonly List<string> Shown = new List<string>();
-
-            public static void Show()
-            {
-                Show("");
-            }
 
             public static void Show(string placementId)
             {
-                string label = placementId == "" ? "banner" : "banner " + placementId;
+                string label = "banner " + placementId;
                 if (!isInitialized)
                 {
                     Debug.Log("[ads] " + label + " not shown: not initialised");

@@ -341,6 +341,11 @@ namespace UnityEngine
             return StartCoroutine((IEnumerator)m.Invoke(this, null));
         }
 
+        public void StopCoroutine(Coroutine routine)
+        {
+            coroutines.Remove(routine);
+        }
+
         public void Invoke(string methodName, float time)
         {
             invokes.Add((methodName, Time.time + time));

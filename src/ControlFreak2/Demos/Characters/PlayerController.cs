@@ -186,7 +186,6 @@ namespace ControlFreak2.Demos.Characters
                 TerritoryScript territory = currentTerritory.GetComponent<TerritoryScript>();
                 if (territory.spriteIndex != 1)
                 {
-                    territory.spriteIndex = 1;
                     territory.TerritoryStatus();
                 }
             }

@@ -37,7 +37,7 @@ public class WeaponController : MonoBehaviour {
 			for (int i = 0; i < amountOfBullets; i++)
 			{
 				GameObject bullet = (GameObject)Instantiate(bulletPrefab);
-				bulletPrefab.SetActive(false);
+				bullet.SetActive(false);
 				bulletList.Add (bullet);
 				bullet.transform.parent = weapon.transform;
 				bullet.transform.localPosition = new Vector3 (0, 0, 0);
@@ -279,7 +279,7 @@ public class WeaponController : MonoBehaviour {
 			
 		}
 
-	else 
+	else if (bulletsCounter[selectedWeapon] < 1)
 			
 		{
 			player.GetComponent<Animator>().SetBool("Shooting", false);
