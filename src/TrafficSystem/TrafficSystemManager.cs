@@ -166,20 +166,20 @@ namespace TrafficSystem
                         AudioController.PlayMusic("MusicTrack_2", 1.0f, 0.0f, 0.0f);
                     }
                 }
-                GameObject[] oca = GameObject.FindGameObjectsWithTag("PickUpStar");
-                foreach (GameObject gg in oca)
+                GameObject[] starPickUps = GameObject.FindGameObjectsWithTag("PickUpStar");
+                foreach (GameObject starPickUp in starPickUps)
                 {
-                    gg.GetComponent<PickUpWeaponScript>().DeactivateBody();
+                    starPickUp.GetComponent<PickUpWeaponScript>().DeactivateBody();
                 }
-                GameObject[] ffo = GameObject.FindGameObjectsWithTag("Police");
-                foreach (GameObject ggo in ffo)
+                GameObject[] officers = GameObject.FindGameObjectsWithTag("Police");
+                foreach (GameObject officer in officers)
                 {
-                    ggo.GetComponent<LawEnforcement>().runAway = true;
+                    officer.GetComponent<LawEnforcement>().runAway = true;
                 }
-                GameObject[] zzp = GameObject.FindGameObjectsWithTag("PoliceCar");
-                foreach (GameObject kkl in zzp)
+                GameObject[] policeCars = GameObject.FindGameObjectsWithTag("PoliceCar");
+                foreach (GameObject policeCar in policeCars)
                 {
-                    kkl.GetComponent<PoliceCar>().runAway = true;
+                    policeCar.GetComponent<PoliceCar>().runAway = true;
                 }
 
             }
