@@ -67,7 +67,7 @@ public class GameManagerScript : MonoBehaviour
             gangWarTimer = 1f;
             gangWarStatus.gameObject.SetActive(true);
             StartCoroutine(AppearWarStatusText());
-            StartCoroutine(Pos_1());
+            StartCoroutine(BlinkSelectedTerritory());
         }
         // This can run on any kill, even with no war running; it ends the war once the spawner
         // reports wave 3 with no enemies left.
@@ -116,7 +116,7 @@ public class GameManagerScript : MonoBehaviour
         trafficSpawner.instantiateGangsterOnEnter = true;
         RivalGangKills = 0;
         gangWarStatus.text = "Gang War Over";
-        StartCoroutine(Pos_2());
+        StartCoroutine(SetSelectedTerritoryToDefault());
         // Color takes 0..1 components, so 255 clamps to white; alpha 0 hides the wave text.
         currentWave.color = new Color(255, 255, 255, 0);
         gangWarTimer = 1f;
@@ -124,19 +124,19 @@ public class GameManagerScript : MonoBehaviour
         StartCoroutine(AppearWarStatusText());
         // Both wave-spawned and ambient rivals are told to run away, so the zone empties whether
         // or not the war was won.
-        GameObject[] enemyGangster1 = GameObject.FindGameObjectsWithTag("WaveRivalGang");
-        foreach (GameObject rival in enemyGangster1)
+        GameObject[] waveRivals = GameObject.FindGameObjectsWithTag("WaveRivalGang");
+        foreach (GameObject rival in waveRivals)
         {
             rival.GetComponent<GangsterWaveAI>().runAway = true;
         }
-        GameObject[] enemyGangster2 = GameObject.FindGameObjectsWithTag("RivalGang");
-        foreach (GameObject rival in enemyGangster2)
+        GameObject[] rivals = GameObject.FindGameObjectsWithTag("RivalGang");
+        foreach (GameObject rival in rivals)
         {
             rival.GetComponent<RivalGangScript>().runAway = true;
         }
         gangsterWaveSpawner.ResetWaveSpawner();
     }
-    IEnumerator Pos_1()
+    IEnumerator BlinkSelectedTerritory()
     {
         while(gangWarStart == true)
         {
@@ -146,7 +146,7 @@ public class GameManagerScript : MonoBehaviour
             selctedTerritory.GetComponent<TerritoryScript>().BlinkTerritory();
         }
     }
-    IEnumerator Pos_2()
+    IEnumerator SetSelectedTerritoryToDefault()
     {
         yield return new WaitForSeconds(0f);
         selctedTerritory.GetComponent<TerritoryScript>().SetTerritoryToDefault();
