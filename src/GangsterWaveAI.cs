@@ -282,7 +282,7 @@ public class GangsterWaveAI : MonoBehaviour
 
 
 
-            scoreManager.SetCounterToZero();
+            scoreManager.AddKillToTotal();
            
             isDead = true;
             //CONTENT

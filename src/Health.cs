@@ -144,7 +144,7 @@ public class Health : MonoBehaviour
 
 
 
-                scoreManager.SetCounterToZero();
+                scoreManager.AddKillToTotal();
                 PeopleDeathMethod();
                 TrafficSystemManager tsc = FindObjectOfType<TrafficSystemManager>();
                 GetComponent<Pedestrian>().DeathTimer = 10f;
@@ -171,7 +171,7 @@ public class Health : MonoBehaviour
 
 
 
-                scoreManager.SetCounterToZero();
+                scoreManager.AddKillToTotal();
                 PeopleDeathMethod();
                 DropPickUpItem();
                 TrafficSystemManager tsc = FindObjectOfType<TrafficSystemManager>();
@@ -202,7 +202,7 @@ public class Health : MonoBehaviour
                 GooglePlayManager.IncrementAchivement("ACHIEVEMENT_ID_TERROR", 1);
 
 
-                scoreManager.SetCounterToZero();
+                scoreManager.AddKillToTotal();
                 PeopleDeathMethod();
                 GetComponent<RivalGangScript>().DropPickUpItem();
                 GameManagerScript gameManager = FindObjectOfType<GameManagerScript>() as GameManagerScript;

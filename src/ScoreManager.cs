@@ -29,9 +29,9 @@ public class ScoreManager : MonoBehaviour
         UpdateMoneyAndGemsAmount();
     }
 
-    public void SetCounterToZero()
+    public void AddKillToTotal()
     {
-        // Despite the name this increments totalKills and posts the new total to the leaderboard.
+        // Counts the kill and posts the new total to the leaderboard.
         totalKills++;
 
         GooglePlayManager.AddScoreToLeaderboards("LEADERBOARD_ID_PLACEHOLDER", totalKills);
