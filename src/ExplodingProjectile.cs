@@ -67,8 +67,6 @@ public class ExplodingProjectile : MonoBehaviour
         if (Physics.Raycast(ray, out hit, dist, HitLayer ))
         {
             transform.position = hit.point; //Position of the object where it is hit
-            Quaternion rotation = Quaternion.FromToRotation(Vector3.forward, hit.normal);
-            Vector3 position = hit.point;
             CollidedObject = hit.collider.gameObject;
 
             // Each branch sets damageDealing before calling the target. A bullet type with no

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using ClockStone;
 using UnityEngine;
 
 public class GangsterWaveAI : MonoBehaviour
@@ -236,15 +235,15 @@ public class GangsterWaveAI : MonoBehaviour
                 if (gangsterType == GType.Pistol)
                 {
                     // Sound names must match entries set up in the audio controller.
-                    AudioObject pistolSound = AudioController.Play("Pistol");
+                    AudioController.Play("Pistol");
                 }
                 if (gangsterType == GType.AssaultRifle)
                 {
-                    AudioObject pistolSound = AudioController.Play("AssaultRifle");
+                    AudioController.Play("AssaultRifle");
                 }
                 if (gangsterType == GType.SubMachineGun)
                 {
-                    AudioObject pistolSound = AudioController.Play("SubMachineGun");
+                    AudioController.Play("SubMachineGun");
                 }
 
                 break;

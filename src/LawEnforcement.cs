@@ -186,15 +186,15 @@ public class LawEnforcement : MonoBehaviour
                 bulletList[i].GetComponent<Rigidbody>().AddForce(firePoint.forward * bulletSpeed);
                 if (PoliceType == GType.Pistol)
                 {
-                    ClockStone.AudioObject ao = AudioController.Play("Pistol");
+                    AudioController.Play("Pistol");
                 }
                 if (PoliceType==GType.AssaultRifle)
                 {
-                    ClockStone.AudioObject ao = AudioController.Play("AssaultRifle");
+                    AudioController.Play("AssaultRifle");
                 }
                 if (PoliceType == GType.SubMachineGun)
                 {
-                    ClockStone.AudioObject ao = AudioController.Play("SubMachineGun");
+                    AudioController.Play("SubMachineGun");
                 }
 
                 break;

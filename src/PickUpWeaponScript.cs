@@ -123,7 +123,7 @@ public class PickUpWeaponScript : MonoBehaviour
                     PickUpWeapon();
                 }
                 FindObjectOfType<WeaponController>().RefreshBulletCounter();
-                ClockStone.AudioObject ao = AudioController.Play("WeaponChange");
+                AudioController.Play("WeaponChange");
             }
         }
 
@@ -133,8 +133,8 @@ public class PickUpWeaponScript : MonoBehaviour
         {
             if (pickUpType == PType.Item && Active)
             {
-                GameObject effect = (GameObject)Instantiate(Effect, new Vector3(gameObject.transform.position.x, gameObject.transform.position.y + 1, gameObject.transform.position.z), Quaternion.Euler(-90, 0, 0));
-                ClockStone.AudioObject ao = AudioController.Play("PickUps");
+                Instantiate(Effect, new Vector3(gameObject.transform.position.x, gameObject.transform.position.y + 1, gameObject.transform.position.z), Quaternion.Euler(-90, 0, 0));
+                AudioController.Play("PickUps");
 
                 if (index == 10)
                 {
@@ -162,8 +162,8 @@ public class PickUpWeaponScript : MonoBehaviour
             }
             if (pickUpType == PType.Special && Active)
             {
-                GameObject effect = (GameObject)Instantiate(Effect, new Vector3(gameObject.transform.position.x, gameObject.transform.position.y + 1, gameObject.transform.position.z), Quaternion.Euler(-90, 0, 0));
-                ClockStone.AudioObject ao = AudioController.Play("PickUps");
+                Instantiate(Effect, new Vector3(gameObject.transform.position.x, gameObject.transform.position.y + 1, gameObject.transform.position.z), Quaternion.Euler(-90, 0, 0));
+                AudioController.Play("PickUps");
 
                 if (index == 10)
                 {

@@ -67,8 +67,6 @@ public class RPG_Projectile : MonoBehaviour
         if (Physics.Raycast(ray, out hit, dist, HitLayer))
         {
             transform.position = hit.point;
-            Quaternion rot = Quaternion.FromToRotation(Vector3.forward, hit.normal);
-            Vector3 pos = hit.point;
 
 
             Explode();

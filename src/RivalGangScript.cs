@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using ClockStone;
 using TrafficSystem;
 using UnityEngine;
 
@@ -241,15 +240,15 @@ public class RivalGangScript : MonoBehaviour
 
                 if (gangsterType == GType.Pistol)
                 {
-                    AudioObject sound = AudioController.Play("Pistol");
+                    AudioController.Play("Pistol");
                 }
                 if (gangsterType == GType.AssaultRifle)
                 {
-                    AudioObject sound = AudioController.Play("AssaultRifle");
+                    AudioController.Play("AssaultRifle");
                 }
                 if (gangsterType == GType.SubMachineGun)
                 {
-                    AudioObject sound = AudioController.Play("SubMachineGun");
+                    AudioController.Play("SubMachineGun");
                 }
                 break;
             }

@@ -45,7 +45,7 @@ namespace TrafficSystem
         {
             if (manager.CanSpawnGangster())
             {
-                GameObject ped = Instantiate(manager.Get_Gungster(), transform.position, transform.rotation);
+                Instantiate(manager.Get_Gungster(), transform.position, transform.rotation);
                 manager.curGangsterSpawned++;
             }
         }
@@ -56,7 +56,7 @@ namespace TrafficSystem
             {
                 // Each spawn raises a counter. The caps only hold if despawned NPCs decrement
                 // these counters.
-                GameObject ped = Instantiate(manager.Get_Law_Car(), transform.position, transform.rotation);
+                Instantiate(manager.Get_Law_Car(), transform.position, transform.rotation);
                 manager.curLawCarsSpawned++;
             }
         }
@@ -79,7 +79,7 @@ namespace TrafficSystem
         {
             if (manager.CanSpawnParkedCar() && waypointOccupied == false)
             {
-                GameObject veh = Instantiate(manager.Get_ParkedCar_Car(), transform.position, transform.rotation);               
+                Instantiate(manager.Get_ParkedCar_Car(), transform.position, transform.rotation);               
                 manager.curParkedCarSpawned++;
             }
         }

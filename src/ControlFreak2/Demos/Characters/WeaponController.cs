@@ -167,25 +167,25 @@ public class WeaponController : MonoBehaviour {
 
 			if (selectedWeapon == 1)
 			{
-				AudioObject obj=	AudioController.Play("Pistol");
+				AudioController.Play("Pistol");
 			} 
 			// Indices 2 and 3 share the same sound, and index 8 plays none.
 			if (selectedWeapon == 2 || selectedWeapon == 3 ) {
-				AudioObject obj=	AudioController.Play ("AssaultRifle");
+				AudioController.Play ("AssaultRifle");
 			} 
 		if (selectedWeapon == 4) {
-				AudioObject obj=	AudioController.Play ("MiniGun");
+				AudioController.Play ("MiniGun");
 			} 
 		if (selectedWeapon == 5) {
-				AudioObject obj=		AudioController.Play ("RPG");
+				AudioController.Play ("RPG");
 
 			}
 		if (selectedWeapon == 6) {
-				AudioObject obj=		AudioController.Play ("ShotGun");
+				AudioController.Play ("ShotGun");
 
 			}
 		if (selectedWeapon == 7) {
-				AudioObject obj =			AudioController.Play ("SubMachineGun");
+				AudioController.Play ("SubMachineGun");
 			} 
 
 		}
