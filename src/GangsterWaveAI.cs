@@ -107,7 +107,7 @@ public class GangsterWaveAI : MonoBehaviour
         {
             // Bullets are pooled once here: bulletsAmount caps how many can be in flight at once,
             // and StartBullet reuses an inactive one rather than instantiating.
-            GameObject obj = (GameObject)Instantiate(bullet[Type]);
+            GameObject obj = Instantiate(bullet[Type]);
             obj.SetActive(false);
             bulletList.Add(obj);
             obj.transform.parent = this.gameObject.transform;

@@ -88,16 +88,16 @@ public class Grenade : MonoBehaviour
             {
                 PlayerHealth playerHealth = FindObjectOfType<PlayerHealth>();
                 //ARMOR VEST VALUES CHANGES
-                if (playerHealth.GetComponent<PlayerHealth>().ArmorVest.value <= 0)
+                if (playerHealth.ArmorVest.value <= 0)
                 {
-                    playerHealth.GetComponent<PlayerHealth>().HealthBar.value -= 30;
+                    playerHealth.HealthBar.value -= 30;
                 }
 
-                if (playerHealth.GetComponent<PlayerHealth>().ArmorVest.value > 0)
+                if (playerHealth.ArmorVest.value > 0)
                 {
-                    playerHealth.GetComponent<PlayerHealth>().ArmorVest.value -= 30;
+                    playerHealth.ArmorVest.value -= 30;
                 }
-                playerHealth.GetComponent<PlayerHealth>().Damage();
+                playerHealth.Damage();
 
             }
         }

@@ -205,7 +205,7 @@ public class Health : MonoBehaviour
                 scoreManager.AddKillToTotal();
                 PeopleDeathMethod();
                 GetComponent<RivalGangScript>().DropPickUpItem();
-                GameManagerScript gameManager = FindObjectOfType<GameManagerScript>() as GameManagerScript;
+                GameManagerScript gameManager = FindObjectOfType<GameManagerScript>();
                 gameManager.CheckIfCanAddKills();
                 GetComponent<RivalGangScript>().DeathTimer = 10f;
                 TrafficSystemManager tsc = FindObjectOfType<TrafficSystemManager>();
@@ -243,7 +243,7 @@ public class Health : MonoBehaviour
         GetComponent<CarController>().DisableWheels();
         GetComponent<CarController>().enabled = false;
         PlayerHealth ph = FindObjectOfType<PlayerHealth>();
-        ph.GetComponent<PlayerHealth>().DeathMethod();
+        ph.DeathMethod();
         Destroy(gameObject, 5f);
         StartCoroutine(DelayZeroVelocity());
     }
@@ -386,16 +386,16 @@ public class Health : MonoBehaviour
             {
                 PlayerHealth playerHealth = FindObjectOfType<PlayerHealth>();
             //ARMOR VEST VALUES CHANGES
-            if (playerHealth.GetComponent<PlayerHealth>().ArmorVest.value <= 0)
+            if (playerHealth.ArmorVest.value <= 0)
             {
-                    playerHealth.GetComponent<PlayerHealth>().HealthBar.value -= 30;
+                    playerHealth.HealthBar.value -= 30;
             }
 
-            if (playerHealth.GetComponent<PlayerHealth>().ArmorVest.value > 0)
+            if (playerHealth.ArmorVest.value > 0)
             {
-                    playerHealth.GetComponent<PlayerHealth>().ArmorVest.value -= 30;
+                    playerHealth.ArmorVest.value -= 30;
             }
-                playerHealth.GetComponent<PlayerHealth>().Damage();
+                playerHealth.Damage();
 
             }
         }

@@ -67,7 +67,7 @@ public class LawEnforcement : MonoBehaviour
         // ExplodingProjectile is handed that parent.
         for (int i = 0; i < bulletsAmount; i++)
         {
-            GameObject obj = (GameObject)Instantiate(bullet);
+            GameObject obj = Instantiate(bullet);
             obj.SetActive(false);
             bulletList.Add(obj);
             obj.transform.parent = gameObject.transform;

@@ -100,7 +100,7 @@ public class PickUpWeaponScript : MonoBehaviour
             {
                 // The instance replaces the prefab field, so a later pickup from this object would
                 // clone the spawned effect.
-                Effect = (GameObject)Instantiate(Effect, new Vector3(gameObject.transform.position.x, 2.6f, gameObject.transform.position.z), Quaternion.Euler(-90, 0, 0));
+                Effect = Instantiate(Effect, new Vector3(gameObject.transform.position.x, 2.6f, gameObject.transform.position.z), Quaternion.Euler(-90, 0, 0));
 
                 // Only weapon slots 1, 2, 3 and 7 are handled.
                 if (index == 1)

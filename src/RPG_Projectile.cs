@@ -110,15 +110,15 @@ public class RPG_Projectile : MonoBehaviour
 
                 // Armor absorbs 30 while it is above zero, otherwise health takes 30; the checks
                 // run in this order so a hit that empties armor does not also hit health.
-                if (_player.GetComponent<PlayerHealth>().ArmorVest.value <= 0)
+                if (_player.ArmorVest.value <= 0)
                 {
-                    _player.GetComponent<PlayerHealth>().HealthBar.value -= 30;
+                    _player.HealthBar.value -= 30;
                 }
-                if (_player.GetComponent<PlayerHealth>().ArmorVest.value > 0)
+                if (_player.ArmorVest.value > 0)
                 {
-                    _player.GetComponent<PlayerHealth>().ArmorVest.value -= 30;
+                    _player.ArmorVest.value -= 30;
                 }
-                _player.GetComponent<PlayerHealth>().Damage();
+                _player.Damage();
 
             }
         }

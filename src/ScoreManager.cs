@@ -43,8 +43,8 @@ public class ScoreManager : MonoBehaviour
     /// </summary>
     public void UpdateMoneyAndGemsAmount()
     {
-        moneyText.text = string.Empty + money.ToString();
-        gemsText.text = string.Empty + gems.ToString();
+        moneyText.text = money.ToString();
+        gemsText.text = gems.ToString();
 
         PlayerPrefs.SetInt("gems", gems);
         PlayerPrefs.SetInt("money", money);

@@ -62,19 +62,19 @@ namespace TrafficSystem
         {
             // The int overload of Random.Range excludes the max, so the index stays in range. An
             // empty array throws.
-            int idx = (int)Mathf.Round(UnityEngine.Random.Range(0, vehicles.Length));
+            int idx = UnityEngine.Random.Range(0, vehicles.Length);
             return vehicles[idx];
         }
 
         public GameObject Get_Pedestrian()
         {
-            int idx = (int)Mathf.Round(UnityEngine.Random.Range(0, pedestrians.Length));
+            int idx = UnityEngine.Random.Range(0, pedestrians.Length);
             return pedestrians[idx];
         }
 
         public GameObject Get_Gungster()
         {
-            int idx = (int)Mathf.Round(UnityEngine.Random.Range(0, Gangster.Length));
+            int idx = UnityEngine.Random.Range(0, Gangster.Length);
             return Gangster[idx];
         }
 
@@ -87,7 +87,7 @@ namespace TrafficSystem
 
         public GameObject Get_ParkedCar_Car()
         {
-            int idx = (int)Mathf.Round(UnityEngine.Random.Range(0, parkedCar.Length));
+            int idx = UnityEngine.Random.Range(0, parkedCar.Length);
             return parkedCar[idx];
         }
 

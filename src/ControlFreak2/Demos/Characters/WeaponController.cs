@@ -36,7 +36,7 @@ public class WeaponController : MonoBehaviour {
 
 			for (int i = 0; i < amountOfBullets; i++)
 			{
-				GameObject bullet = (GameObject)Instantiate(bulletPrefab);
+				GameObject bullet = Instantiate(bulletPrefab);
 				bullet.SetActive(false);
 				bulletList.Add (bullet);
 				bullet.transform.parent = weapon.transform;
