@@ -11,7 +11,6 @@ public class CameraController : MonoBehaviour
             Vector3 position = player.transform.position;
             // Only y is offset. x and z copy the player exactly, with no smoothing.
             position.y += cameraHeight;
-            position.z = position.z;
             transform.position = position;
     }
 }

@@ -28,7 +28,6 @@ public class InterfaceManager : MonoBehaviour
     void Start()
     {
         mainMenuController = FindObjectOfType<MainMenuController>();
-        miniMapCamera.GetComponent<Camera>();
     }
 
     public void ExpandeMiniMap()
