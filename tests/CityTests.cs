@@ -9,7 +9,7 @@ using UnityEngine.SceneManagement;
 using Xunit;
 using Object = UnityEngine.Object;
 
-/// <summary>The city's jobs (12 to 21), then the rules they rest on.</summary>
+/// <summary>The city's jobs, then the rules they rest on.</summary>
 public class CityTests : GameTest
 {
     static TrafficSystemManager Traffic
@@ -103,7 +103,6 @@ public class CityTests : GameTest
         return Object.Instantiate(prefab, new Vector3(x, 0, z), Quaternion.identity).GetComponent<Health>();
     }
 
-    // Job 12
     [Fact]
     public void CityOpensAsTheGameWasSaved()
     {
@@ -131,7 +130,6 @@ public class CityTests : GameTest
         Assert.Empty(Engine.Errors);
     }
 
-    // Job 13
     [Fact]
     public void SticksMoveAndTurnThePlayerAndTheViewsFollow()
     {
@@ -168,7 +166,6 @@ public class CityTests : GameTest
         Assert.Empty(Engine.Errors);
     }
 
-    // Job 14
     [Fact]
     public void TrafficSpawnsAroundThePlayerWithinItsCapsAndIsRemovedBehind()
     {
@@ -267,7 +264,6 @@ public class CityTests : GameTest
         Assert.All(Weapons.projectileList.Skip(1), p => Assert.True(p.bulletPrefab.activeSelf));
     }
 
-    // Job 15
     [Fact]
     public void Fire1ShootsThePistolWhileItHasAmmoAndESwitches()
     {
@@ -292,7 +288,6 @@ public class CityTests : GameTest
         Assert.Empty(Engine.Errors);
     }
 
-    // Job 16
     [Fact]
     public void ShotPedestrianRunsThenDiesAndRaisesTheWantedLevel()
     {
@@ -318,7 +313,6 @@ public class CityTests : GameTest
         Assert.Empty(Engine.Errors);
     }
 
-    // Job 17
     [Fact]
     public void ShotCarSmokesBurnsAndExplodes()
     {
@@ -345,7 +339,6 @@ public class CityTests : GameTest
         Assert.Empty(Engine.Errors);
     }
 
-    // Job 18
     [Fact]
     public void PrisonEscapeBringsTwoBlinkingStarsAndPoliceWhoShoot()
     {
@@ -373,7 +366,6 @@ public class CityTests : GameTest
         Assert.Empty(Engine.Errors);
     }
 
-    // Job 19
     [Fact]
     public void RocketBlastsAtThePrisonWallKillThePlayerAndTheGameEnds()
     {
@@ -397,7 +389,6 @@ public class CityTests : GameTest
         Assert.Empty(Engine.Errors);
     }
 
-    // Job 20
     [Fact]
     public void PlayerGetsIntoTheCarDrivesAndGetsOut()
     {
@@ -429,7 +420,6 @@ public class CityTests : GameTest
         Assert.Empty(Engine.Errors);
     }
 
-    // Job 21
     [Fact]
     public void CityShopTakesABribeSellsWeaponsAndArmsTheChosenOne()
     {
@@ -461,7 +451,6 @@ public class CityTests : GameTest
 
     // Shop
 
-    // Issue 5, first slip
     [Fact]
     public void TutorialWeaponIsFreeAndItsAmmoAddedOnce()
     {
@@ -481,7 +470,6 @@ public class CityTests : GameTest
         Assert.Equal(2, PlayerPrefs.GetInt("tutorialCondition"));
     }
 
-    // Issue 5, second slip: the rows 31 and 40
     [Theory]
     [InlineData(10, 1, 2, "500", 0)]
     [InlineData(20, 2, 4, "700", 1)]

@@ -7,7 +7,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>The city's world (jobs 22 to 29), then the rules they rest on: war, waves, income, pickups, tutorial steps.</summary>
+/// <summary>The city's world, then the rules they rest on: war, waves, income, pickups, tutorial steps.</summary>
 public class CityWorldTests : GameTest
 {
     static bool BodyShown(string pickUp)
@@ -146,7 +146,6 @@ public class CityWorldTests : GameTest
         return waves;
     }
 
-    // Job 22
     [Fact]
     public void PickUpsGiveAmmoAndCashAndTheCashComesBack()
     {
@@ -171,7 +170,6 @@ public class CityWorldTests : GameTest
         Assert.Empty(Engine.Errors);
     }
 
-    // Job 23
     [Fact]
     public void HitRivalsAllComeCloseAndShoot()
     {
@@ -194,7 +192,6 @@ public class CityWorldTests : GameTest
         Assert.Empty(Engine.Errors);
     }
 
-    // Job 24
     [Fact]
     public void FourRivalKillsInTheirTerritoryStartAWarThatThreeWavesLaterClaimsIt()
     {
@@ -216,7 +213,6 @@ public class CityWorldTests : GameTest
         Assert.Empty(Engine.Errors);
     }
 
-    // Job 25
     [Fact]
     public void FullTerritoryIncomeIsCollectedIntoCash()
     {
@@ -238,7 +234,6 @@ public class CityWorldTests : GameTest
         Assert.Empty(Engine.Errors);
     }
 
-    // Job 26
     [Fact]
     public void AtHomeTheHomieGivesAFreeWeaponAndTheStepIsSaved()
     {
@@ -267,7 +262,6 @@ public class CityWorldTests : GameTest
         Assert.Empty(Engine.Errors);
     }
 
-    // Job 27
     [Fact]
     public void UseButtonTakesThePlayerOutOfTheHomeAndBackWithSpawnerAndMusic()
     {
@@ -292,7 +286,6 @@ public class CityWorldTests : GameTest
         Assert.Empty(Engine.Errors);
     }
 
-    // Job 28
     [Fact]
     public void PauseHidesTheHudUntilResumedAndTheMiniMapExpands()
     {
@@ -322,7 +315,6 @@ public class CityWorldTests : GameTest
         Assert.Empty(Engine.Errors);
     }
 
-    // Job 29
     [Fact]
     public void KeeperGreetsSewersOpenAndTheHeightCameraFollows()
     {

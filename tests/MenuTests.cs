@@ -11,7 +11,7 @@ using UnityEngine.UI;
 using Xunit;
 using Video = UnityEngine.Monetization.Monetization;
 
-/// <summary>The main menu's jobs (1 to 11), then the rules they rest on.</summary>
+/// <summary>The main menu's jobs, then the rules they rest on.</summary>
 public class MenuTests : GameTest
 {
     static string Gems
@@ -47,7 +47,6 @@ public class MenuTests : GameTest
         Engine.Step();
     }
 
-    // Job 1
     [Fact]
     public void MenuOpensWithMusicBannerSignInAndSavedMoney()
     {
@@ -63,7 +62,6 @@ public class MenuTests : GameTest
         Assert.Empty(Engine.Errors);
     }
 
-    // Job 2
     [Fact]
     public void PlayLoadsTheCity()
     {
@@ -76,7 +74,6 @@ public class MenuTests : GameTest
         Assert.Empty(Engine.Errors);
     }
 
-    // Job 3
     [Fact]
     public void SettingsOpenApplyAndSaveTheVolumesAndClose()
     {
@@ -103,7 +100,6 @@ public class MenuTests : GameTest
         Assert.Empty(Engine.Errors);
     }
 
-    // Job 4
     [Fact]
     public void ShopOpensOnGemsSwitchesTabsAndCloses()
     {
@@ -128,7 +124,6 @@ public class MenuTests : GameTest
         Assert.Empty(Engine.Errors);
     }
 
-    // Job 5
     [Fact]
     public void TenGemsBuySixThousandCash()
     {
@@ -146,7 +141,6 @@ public class MenuTests : GameTest
         Assert.Empty(Engine.Errors);
     }
 
-    // Job 6
     [Fact]
     public void GemPacksGoToTheStoreWhichAnswersUnpaid()
     {
@@ -163,7 +157,6 @@ public class MenuTests : GameTest
         Assert.Empty(Engine.Errors);
     }
 
-    // Job 7
     [Fact]
     public void StoreSampleButtonsAskTheStore()
     {
@@ -178,7 +171,6 @@ public class MenuTests : GameTest
         Assert.Empty(Engine.Errors);
     }
 
-    // Job 8
     [Fact]
     public void RewardedVideoPaysFiveHundredAndPlainVideoShows()
     {
@@ -196,7 +188,6 @@ public class MenuTests : GameTest
         Assert.Empty(Engine.Errors);
     }
 
-    // Job 9
     [Fact]
     public void AchievementsShowWhatMoneyUnlockedAndLeaderboardsShow()
     {
@@ -213,7 +204,6 @@ public class MenuTests : GameTest
         Assert.Empty(Engine.Errors);
     }
 
-    // Job 10
     [Fact]
     public void SocialButtonsOpenTheStudioPages()
     {
@@ -225,7 +215,6 @@ public class MenuTests : GameTest
         Assert.Empty(Engine.Errors);
     }
 
-    // Job 11
     [Fact]
     public void ExitButtonQuitsFromTheMenu()
     {
